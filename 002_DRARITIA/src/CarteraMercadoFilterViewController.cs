@@ -1,0 +1,102 @@
+using System;
+using System.CodeDom.Compiler;
+
+using Foundation;
+using UIKit;
+
+using DRARITIA.Entity;
+using DRARITIA.Business;
+
+using XamDialogs.iOS;
+using XamDialogs.iOS.Enums;
+
+namespace DRARITIA
+{
+	[Register("CarteraMercadoFilterViewController")]
+	partial class CarteraMercadoFilterViewController : UIViewController
+	{
+		public CarteraViewController vc { get; set; }
+
+		public override void ViewDidLoad()
+		{
+			base.ViewDidLoad();
+
+			ShowFilterView();
+						
+			btnSelectMercado.SetTitle(vc.mercadoIdName, UIControlState.Normal);
+		}
+
+		void MercadoSelected(object s, string e)
+		{
+			if (!string.IsNullOrEmpty(e))
+			{
+				btnSelectMercado.SetTitle(e, UIControlState.Normal);
+			}
+			DissmissPopup();
+		}
+
+		public override void TouchesBegan(NSSet touches, UIEvent evt)
+		{
+
+			base.TouchesBegan(touches, evt);
+
+			UITouch touch = touches.AnyObject as UITouch;
+
+			if (touch != null && touch.View != viewFilters)
+			{
+				DissmissPopup();
+			}
+		}
+
+		[Outlet]
+		[GeneratedCode("iOS Designer", "1.0")]
+		UIButton btnApplyFilters { get; set; }
+
+		[Outlet]
+		[GeneratedCode("iOS Designer", "1.0")]
+		UIButton btnSelectMercado { get; set; }
+
+		[Outlet]
+		[GeneratedCode("iOS Designer", "1.0")]
+		UILabel lblOption { get; set; }
+
+		[Outlet]
+		[GeneratedCode("iOS Designer", "1.0")]
+		UIView viewFilters { get; set; }
+
+		[Action("btnApplyFilters_TouchUpInside:")]
+		[GeneratedCode("iOS Designer", "1.0")]
+		partial void btnApplyFilters_TouchUpInside(UIButton sender);
+
+		[Action("btnSelectMercado_TouchUpInside:")]
+		[GeneratedCode("iOS Designer", "1.0")]
+		partial void btnSelectMercado_TouchUpInside(UIButton sender);
+
+		void ReleaseDesignerOutlets()
+		{
+			if (btnApplyFilters != null)
+			{
+				btnApplyFilters.Dispose();
+				btnApplyFilters = null;
+			}
+
+			if (btnSelectMercado != null)
+			{
+				btnSelectMercado.Dispose();
+				btnSelectMercado = null;
+			}
+
+			if (lblOption != null)
+			{
+				lblOption.Dispose();
+				lblOption = null;
+			}
+
+			if (viewFilters != null)
+			{
+				viewFilters.Dispose();
+				viewFilters = null;
+			}
+		}
+	}
+}

@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UIKit;
+using TelerikUI;
+using Foundation;
+using ObjCRuntime;
+
+using CoreGraphics;
+using CoreLocation;
+
+namespace DRARITIA
+{
+	/// <summary>
+	/// Edit form for one DBLaborVenta visit record, shown through a Telerik data form.
+	/// </summary>
+	public class LaborVentaEditViewController : TKDataFormViewController
+	{
+		ValidationDataFormDelegate validationDelegate;
+
+		/**
+		 * An instance of the data source to use in the data form
+		 */
+		TKDataFormEntityDataSourceHelper dataSource;
+
+		/**
+		 * An instance of the data model that is going to be presented using the data form
+		 */
+		DBLaborVenta data;
+
+		LaborVentaNewClienteInfo info;
+
+		List<DBFormaContacto> formasContacto;
+		List<DBTipoProspecto> tipoProspecto;
+		List<DBRangoInventario> rangosInventario;
+		CLLocationManager locMan;
+		double latitude, longitude;
+
+		public LaborVentaProyectoViewController modalPedido;
+		public LaborVentaProyectoViewController modalCotizado;
+
+		List<DBProyecto> proyectos;
+
+		/// <summary>
+		/// The new-client info is fetched from WebClient while the controller is being built, so
+		/// this constructor waits on that call.
+		/// </summary>
+		public LaborVentaEditViewController(DBLaborVenta data)
+			: base()
+		{
+			this.data = data;
+
+			this.info = WebClient.LaborVentaNewClienteInfo();
+
+			this.locMan = new CLLocationManager();
+		}
+
+		class ValidationDataFormDelegate : TKDataFormDelegate
+		{
+			LaborVentaEditViewController owner;
+
+			public ValidationDataFormDelegate(LaborVentaEditViewController owner)
+			{
+				this.owner = owner;
+			}
+
+			public override void UpdateEditor(TKDataForm dataForm, TKDataFormEditor editor, TKEntityProperty property)
+			{
+			}
+
+			void AddProjectPedido(object sender, EventArgs e)
+			{
+			}
+
+			void AddProjectCotizado(object sender, EventArgs e)
+			{
+			}
+
+			public override void UpdateGroupView(TKDataForm dataForm, TKEntityPropertyGroupView groupView, uint groupIndex)
+			{
+			}
+		}
+
+		public class CallEditor : TKDataFormSegmentedEditor
+		{
+			private UIButton btnLlamar;
+			public UIButton ActionButton
+			{
+				set {
+					btnLlamar = value;
+				}
+			}
+
+			public CallEditor() : base()
+			{
+			}
+		}
+
+		public override void ViewDidLoad()
+		{
+		}
+
+		public override void ViewDidDisappear(bool animated)
+		{
+		}
+
+		public override void ViewDidAppear(bool animated)
+		{
+		}
+
+		private void rx(object sender, EventArgs e)
+		{
+			// Connectivity is checked again here, not passed in, so the answer reflects the state
+			// at the moment of the tap.
+			var b = Reachability.InternetConnectionStatus() != NetworkStatus.NotReachable;
+			UIApplication.SharedApplication.NetworkActivityIndicatorVisible = false;
+			if (b) {
+				ry(sender, e);
+			} else {
+				// When offline, only location updates start; no data is sent or fetched.
+				locMan.StartUpdatingLocation();
+			}
+		}
+
+		private void ry(object sender, EventArgs e)
+		{
+			// The check is repeated because this method can also be called on its own, not only
+			// from rx.
+			var b = Reachability.InternetConnectionStatus() != NetworkStatus.NotReachable;
+			UIApplication.SharedApplication.NetworkActivityIndicatorVisible = false;
+			if (b) {
+				rz(null, null);
+			} else {
+				locMan.StartUpdatingLocation();
+			}
+		}
+
+		/// <summary>
+		/// sb runs as the first delegate and the photo sync as the second, both through
+		/// InvokeInBackgroundHelper.
+		/// </summary>
+		private void rz(object sender, EventArgs args)
+		{
+			new InvokeInBackgroundHelper(this).Invoke((d1,d2) => {
+				sb(null, null);
+			}, (d1,d2) => {
+				// Ids of the client's latest photos on the server.
+				var l = Util.P2A<LaborVentaFotoInfo>(WebClient.LaborVentaUltimaFoto(Util.A2P(data.ClienteSelvinixId))).Select(f => f.SelvinixId).ToList();
+				// An empty server list skips the local comparison, so no local photos are removed
+				// in that case.
+				if (l.Count > 0) {
+					// A null ClienteId is read as 0 both here and in IntentaEnviarFotos.
+					var ll = DBHelper.ListaFotos(data.ClienteId ?? 0).Select(k => k.SelvinixId).ToList();
+					// Server ids with no local copy go in a; ids present on both sides go in s.
+					// Both lists go to EliminaFotos. For example, server {1,2,3} and local {2,4}
+					// give a = {1,3} and s = {2}.
+					var a = l.Except(ll).ToList();
+					var s = l.Intersect(ll).ToList();
+					DBHelper.EliminaFotos(a, s);
+				}
+
+				// no pasamos nuevo cliente aqui porque primero tiene que registarse el cliente antes de tomar foto (si no la foto no existiria)
+				WebServices.IntentaEnviarFotos(data.ClienteId ?? 0);
+			});
+		}
+
+		private void sb(object sender, EventArgs args)
+		{
+			// The notifications are converted, but the result is not kept.
+			Util.P2A<WSNotificacion>(WebServices.ObtenerNotificaciones());
+		}
+
+		private void sg(object sender, CLLocationsUpdatedEventArgs e)
+		{
+		}
+	}
+}

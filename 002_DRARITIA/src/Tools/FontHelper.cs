@@ -1,0 +1,9 @@
+/*
+ * Declares FontHelper, a class with no members, fields or behavior.
+ */
+namespace DRARITIA.Tools
+{
+    public class FontHelper
+    {
+    }
+}

@@ -1,0 +1,141 @@
+using System;
+using System.CodeDom.Compiler;
+
+using Foundation;
+using UIKit;
+
+using DRARITIA.Entity;
+using DRARITIA.Business;
+
+using XamDialogs.iOS;
+using XamDialogs.iOS.Enums;
+using System.Globalization;
+
+namespace DRARITIA
+{
+	[Register("VentasVendedorFilterViewController")]
+	partial class VentasVendedorFilterViewController : UIViewController
+	{
+		public VentasViewController vc { get; set; }
+
+		public override void ViewDidLoad()
+		{
+			base.ViewDidLoad();
+
+			ShowFilterView();
+
+			btnSelectYear.SetTitle(Utilities.Year.ToString(), UIControlState.Normal);
+			btnSelectMonth.SetTitle(CultureInfo.CurrentCulture.DateTimeFormat.GetAbbreviatedMonthName(vc.monthIdFilter).ToUpper().Substring(0, 3), UIControlState.Normal);
+			btnSelectRegion.SetTitle(vc.regionIdName, UIControlState.Normal);
+		}
+
+		void YearSelected(object s, string e)
+		{
+			if (!string.IsNullOrEmpty(e))
+			{
+				btnSelectYear.SetTitle(e, UIControlState.Normal);
+			}
+			DissmissPopup();
+		}
+
+		void MonthSelected(object s, string e)
+		{
+			if (!string.IsNullOrEmpty(e))
+			{
+				btnSelectMonth.SetTitle(e, UIControlState.Normal);
+			}
+			DissmissPopup();
+		}
+
+		void RegionSelected(object s, string e)
+		{
+			if (!string.IsNullOrEmpty(e))
+			{
+				btnSelectRegion.SetTitle(e, UIControlState.Normal);
+			}
+			DissmissPopup();
+		}
+
+		public override void TouchesBegan(NSSet touches, UIEvent evt)
+		{
+
+			base.TouchesBegan(touches, evt);
+
+			UITouch touch = touches.AnyObject as UITouch;
+
+			if (touch != null && touch.View != viewFilters)
+			{
+				DissmissPopup();
+			}
+		}
+
+		[Outlet]
+		[GeneratedCode("iOS Designer", "1.0")]
+		UIButton btnApplyFilters { get; set; }
+
+		[Outlet]
+		[GeneratedCode("iOS Designer", "1.0")]
+		UIButton btnSelectMonth { get; set; }
+
+		[Outlet]
+		[GeneratedCode("iOS Designer", "1.0")]
+		UIButton btnSelectRegion { get; set; }
+
+		[Outlet]
+		[GeneratedCode("iOS Designer", "1.0")]
+		UIButton btnSelectYear { get; set; }
+
+		[Outlet]
+		[GeneratedCode("iOS Designer", "1.0")]
+		UIView viewFilters { get; set; }
+
+		[Action("btnApplyFilters_TouchUpInside:")]
+		[GeneratedCode("iOS Designer", "1.0")]
+		partial void btnApplyFilters_TouchUpInside(UIButton sender);
+
+		[Action("btnSelectMonth_TouchUpInside:")]
+		[GeneratedCode("iOS Designer", "1.0")]
+		partial void btnSelectMonth_TouchUpInside(UIButton sender);
+
+		[Action("btnSelectRegion_TouchUpInside:")]
+		[GeneratedCode("iOS Designer", "1.0")]
+		partial void btnSelectRegion_TouchUpInside(UIButton sender);
+
+		[Action("btnSelectYear_TouchUpInside:")]
+		[GeneratedCode("iOS Designer", "1.0")]
+		partial void btnSelectYear_TouchUpInside(UIButton sender);
+
+		void ReleaseDesignerOutlets()
+		{
+			if (btnApplyFilters != null)
+			{
+				btnApplyFilters.Dispose();
+				btnApplyFilters = null;
+			}
+
+			if (btnSelectMonth != null)
+			{
+				btnSelectMonth.Dispose();
+				btnSelectMonth = null;
+			}
+
+			if (btnSelectRegion != null)
+			{
+				btnSelectRegion.Dispose();
+				btnSelectRegion = null;
+			}
+
+			if (btnSelectYear != null)
+			{
+				btnSelectYear.Dispose();
+				btnSelectYear = null;
+			}
+
+			if (viewFilters != null)
+			{
+				viewFilters.Dispose();
+				viewFilters = null;
+			}
+		}
+	}
+}
