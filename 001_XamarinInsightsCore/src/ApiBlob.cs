@@ -1,5 +1,5 @@
 using Xamarin.InsightsCore.Json;
-using Xamarin.InsightsCore.Xamarin.InsightsCore.Attributes;
+using System.Text.Json.Serialization;
 
 namespace Xamarin.InsightsCore
 {
@@ -33,6 +33,20 @@ namespace Xamarin.InsightsCore
 
 		readonly Envelope envelope;
 
+		internal int entryIndex;
+
+		/// <summary>
+		/// The blob as it stands in a journal file: its JSON object without the outer braces.
+		/// </summary>
+		public string Serialize()
+		{
+			var json = this.SerializeObject();
+			return json.Substring(1, json.Length - 2);
+		}
+
+		[JsonIgnore]
+		public int LengthInJournal { get { return Serialize().Length + 2; } }
+
 		public ApiBlob(string endpoint, int apiRevision, string dataString)
 		{
 			this.Endpoint = endpoint;
@@ -49,6 +63,12 @@ namespace Xamarin.InsightsCore
 		public void LazyCacheDataString()
 		{
 			dataStringLazyCached = envelope.SerializeObject();
+		}
+
+		public void SequenceProcess()
+		{
+			if (dataStringLazyCached == null)
+				LazyCacheDataString();
 		}
 	}
 }

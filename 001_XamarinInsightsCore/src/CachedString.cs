@@ -24,6 +24,50 @@ namespace Xamarin.InsightsCore
 			DoNotHash = doNotHash;
 		}
 
+		bool loaded;
+
+		/// <summary>
+		/// Read from the user defaults on first use; a stored value whose hash does not match is
+		/// dropped. Setting it queues a flush.
+		/// </summary>
+		public string Value
+		{
+			get
+			{
+				lock (lockObj)
+				{
+					if (!loaded)
+					{
+						var d = NSUserDefaults.StandardUserDefaults;
+						cache = d.StringForKey(id);
+						hash = Hash(cache);
+						if (!DoNotHash && cache != null && d.StringForKey(id + "_h") != hash)
+							cache = null;
+						loaded = true;
+					}
+					return cache;
+				}
+			}
+			set
+			{
+				lock (lockObj)
+				{
+					cache = value;
+					hash = Hash(value);
+					loaded = true;
+				}
+				QueueFlush();
+			}
+		}
+
+		string Hash(string value)
+		{
+			if (DoNotHash || value == null)
+				return null;
+			using (var sha = System.Security.Cryptography.SHA1.Create())
+				return Convert.ToBase64String(sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(id + value)));
+		}
+
 		void QueueFlush()
 		{
             // Flushes on a pool thread with events enabled; failures go to the fault handler.

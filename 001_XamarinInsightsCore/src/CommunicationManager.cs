@@ -36,6 +36,7 @@ namespace Xamarin.InsightsCore
 		{
             queueCancellationSource = new CancellationTokenSource();
             CoreMessaging.SubscribeToMessage(MessageBusEvent.NewDataToSave, OnNewDataToSave);
+            CoreMessaging.SubscribeToMessage(MessageBusEvent.NetworkTestCompleted, OnNetworkTestCompleted);
 
             communicationWorkerLock = new object();
 
@@ -51,8 +52,16 @@ namespace Xamarin.InsightsCore
 		public void ResetFailures()
         {
             networkFaults = 0;
-            OnNewDataToSave(null, null);
+            OnNewDataToSave(MessageBusEvent.NewDataToSave, null);
         }
+
+		/// <summary>
+		/// The wait before an upload after network faults: 5 s, then doubling, at most one hour.
+		/// </summary>
+		internal int QueueWaitTime
+		{
+			get { return networkFaults == 0 ? 0 : (int)Math.Min((long)baseQueueWaitTime << Math.Min(networkFaults - 1, 20), maximumQueueWaitTime); }
+		}
 
 		protected virtual void Dispose(bool disposing)
 		{
@@ -60,6 +69,7 @@ namespace Xamarin.InsightsCore
 				return;
 
 			CoreMessaging.UnSubscribeFromMessage(MessageBusEvent.NewDataToSave, OnNewDataToSave);
+			CoreMessaging.UnSubscribeFromMessage(MessageBusEvent.NetworkTestCompleted, OnNetworkTestCompleted);
 
             queueCancellationSource.Cancel();
 
@@ -73,8 +83,8 @@ namespace Xamarin.InsightsCore
 
 		private void OnNewDataToSave(MessageBusEvent name, object data)
 		{
-		    // Only one upload task runs at a time; later triggers are dropped until the
-		    // continuation clears the field.
+		    // Only one upload task runs at a time; a later trigger is remembered and runs after
+		    // it, as does a retry after network faults.
 		    if (communicationTask == null)
 		        communicationTask = Task
 		            .Factory
@@ -85,7 +95,19 @@ namespace Xamarin.InsightsCore
 		                // Task exceptions are swallowed so a failed upload never becomes an
 		                // unobserved task exception.
 		                updateTask.IgnoreExceptions();
+		                if ((communicationQueued || networkFaults > 0) && !disposedValue)
+		                {
+		                    communicationQueued = false;
+		                    OnNewDataToSave(name, null);
+		                }
 		            });
+		    else
+		        communicationQueued = true;
+		}
+
+		private void OnNetworkTestCompleted(MessageBusEvent name, object data)
+		{
+			OnCommunicationCompleted(Task.FromResult((CommunicationWorker.CommunicationResult)data));
 		}
 
 		private void OnCommunicationCompleted(Task<CommunicationWorker.CommunicationResult> resultTask)
@@ -114,7 +136,12 @@ namespace Xamarin.InsightsCore
 
 		private void QueueData()
 		{
-			if (InsightsCore.shuttingDown)
+			// After network faults the upload waits first; a reset of the faults or disposal ends
+			// the wait early.
+			if (networkFaults > 0)
+				SpinWait.SpinUntil(() => networkFaults == 0 || queueCancellationSource.IsCancellationRequested, QueueWaitTime);
+
+			if (InsightsCore.shuttingDown || disposedValue || Config.disableDataCommunication)
 				return;
 
 			var count = 0;

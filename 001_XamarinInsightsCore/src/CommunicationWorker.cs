@@ -82,7 +82,12 @@ namespace Xamarin.InsightsCore
 			try {
 				IsBusy = true;
 				// web post the Journal synchronously with no callback here
-				webPoster.WebPostString("events", upstreamedData.SerializeObject(), CompressionType.Gzip);
+				// The journal is held while it is posted, so nothing flushed into it meanwhile is
+				// cleared unsent.
+				lock (upstreamedData) {
+					webPoster.WebPostString(Resources.Api.Collected, upstreamedData.SerializeObject(), CompressionType.Gzip);
+					upstreamedData.Clear();
+				}
 
 				// A direct cast throws on a wrong type rather than yielding null, so that null
 				// check only covers a null journal.

@@ -95,8 +95,12 @@ namespace Xamarin.InsightsCore
 				throw new InvalidInitialization("Insights is already initialized in this app!");
 
 			Config.apiKey = apikey;
+			WebApi = webApi;
+			webApi.instance = this;
+			JournalManager = new JournalManager(apikey);
             
-            messageProcessor = new MessageProcessor();
+            messageProcessor = new MessageProcessor(webApi);
+            messageProcessor.AddBlobsToCurrentCache(JournalManager.LoadJournals());
 
 			try {
 				// A launch event is tracked first; a failure is reported but does not stop
@@ -107,6 +111,9 @@ namespace Xamarin.InsightsCore
 			}
             
             communicationManager = new CommunicationManager(apikey, messageProcessor, networkAvailability, webPoster);
+
+			SetupPlatformServices();
+			ProcessMessage(MessageBusEvent.SendDeviceInfo);
 
 			CheckForPendingCrashReports();
 
@@ -197,6 +204,7 @@ namespace Xamarin.InsightsCore
 			try {
 				PlatformServices.TrackEvent += PlatformServicesOnTrackEvent;
 				PlatformServices.UnhandledException += PlatformServicesOnUnhandledException;
+				PlatformServices.NewCrashBlob += (sender, args) => ProcessMessage(MessageBusEvent.NewCrashExceptionDump, args);
 			} catch (Exception ex) {
 				ExceptionCatchers.ProcessUnhandledException(ex);
 			}

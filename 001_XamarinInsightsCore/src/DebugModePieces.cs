@@ -15,6 +15,11 @@ namespace Xamarin.InsightsCore
         {
             get { return 0; }
         }
+
+        public bool IsRunning
+        {
+            get { return false; }
+        }
     }
 
 	/// <summary>
@@ -37,6 +42,11 @@ namespace Xamarin.InsightsCore
 
 		public void WebPostStringWithCallback(string endpoint, string message, WebPostBlobWithCallbackCallback callback)
 		{}
+
+		public System.Collections.Generic.IDictionary<string, string> TestPing(string host, string apiKey)
+		{
+			return new System.Collections.Generic.Dictionary<string, string> { { "ping", ShouldReturnPingTrue.ToString() }, { "deviceInfo", ShouldReturnNewDeviceInfoRequest.ToString() } };
+		}
 	}
 
 	/// <summary>

@@ -68,8 +68,13 @@ namespace Xamarin.InsightsCore
         /// </summary>
         public static string Model {
             get {
-                int size = 0;
-                SysCtl.sysctlbyname (hardwareProperty, IntPtr.Zero, ref size, IntPtr.Zero, 0);
+                nint size = 0;
+                try {
+                    SysCtl.sysctlbyname (hardwareProperty, IntPtr.Zero, ref size, IntPtr.Zero, 0);
+                } catch (DllNotFoundException) {
+                    // Off the device the system library is absent and the model is not known.
+                    return "unknown";
+                }
 
                 // If the size query reports nothing, an empty string is returned and no memory is
                 // allocated.

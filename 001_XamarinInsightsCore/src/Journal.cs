@@ -28,6 +28,16 @@ namespace Xamarin.InsightsCore
 
         readonly object queueLock = new object();
 
+        /// <summary>
+        /// True while the journal holds blobs the collector has not yet acknowledged.
+        /// </summary>
+        internal bool isDirty { get { return Count > 0; } }
+
+        internal void AddLog(CustomEvent customEvent)
+        {
+            Utilities.CoreLog(JournalName + ": " + customEvent.Name + " " + string.Join(", ", customEvent.Attributes));
+        }
+
         #region Delegates & Events -------------------------------------------------------------------------------------------------
         public delegate void SavedEventHandler(object sender);
 

@@ -9,5 +9,10 @@ namespace Xamarin.InsightsCore
         public string JournalName;
         public int Timestamp;
         public string UniqueKey;
+
+        public override string ToString()
+        {
+            return JournalName + "." + ApiKey + "." + Timestamp + "." + UniqueKey + ".json";
+        }
     }
 }

@@ -2,6 +2,7 @@
  * Declares Mach interop for memory queries: structs that mirror the kernel's task_basic_info and
  * vm_statistics records, flavor constants, and P/Invoke entry points into libSystem.
  */
+using System;
 using System.Runtime.InteropServices;
 
 namespace Xamarin.InsightsCore
@@ -42,6 +43,25 @@ namespace Xamarin.InsightsCore
             public int cow_faults;
             public int lookups;
             public int hits;
+        }
+
+        [DllImport("/usr/lib/libSystem.dylib")]
+        static extern int mach_task_self();
+
+        /// <summary>
+        /// The resident size of this process, or -1 (unknown) where the system library is absent.
+        /// </summary>
+        internal static long GetTotalMemoryUsed()
+        {
+            try {
+                if (machTaskSelf == 0)
+                    machTaskSelf = mach_task_self();
+                var info = new task_basic_info();
+                int count = Marshal.SizeOf(info) / sizeof(int);
+                return task_info(machTaskSelf, TASK_BASIC_INFO, ref info, ref count) == KERN_SUCCESS ? info.resident_size : -1;
+            } catch (DllNotFoundException) {
+                return -1;
+            }
         }
 
         [DllImport("/usr/lib/libSystem.dylib")]

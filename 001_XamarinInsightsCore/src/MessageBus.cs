@@ -42,17 +42,26 @@ namespace Xamarin.InsightsCore
             }
         }
 
+        public static void RemoveListener(MessageBusEvent eventName, Listener listener)
+        {
+            lock (syncRoot)
+            {
+                HashSet<Listener> listeners;
+                if (eventStorage != null && eventStorage.TryGetValue(eventName, out listeners))
+                    listeners.Remove(listener);
+            }
+        }
+
         public static void FireEvent(MessageBusEvent eventName, object extraData)
         {
             HashSet<Listener> listeners = null;
 
-            // The set is looked up under the lock but invoked outside it, so a listener can add
-            // listeners without deadlocking. Adding to the same set while it is being enumerated
-            // would make the loop throw.
+            // The set is copied under the lock and invoked outside it, so a listener can add or
+            // remove listeners without deadlocking.
             lock (syncRoot)
             {
-                if (eventStorage != null)
-                    eventStorage.TryGetValue(eventName, out listeners);
+                if (eventStorage != null && eventStorage.TryGetValue(eventName, out listeners))
+                    listeners = new HashSet<Listener>(listeners);
             }
 
             if (listeners == null)

@@ -56,12 +56,11 @@ namespace Xamarin.InsightsCore
                             IdentifyBlob blob = new IdentifyBlob(Webapi.instance.journalOwnerId, journal_id, uid, entry.Key, entry.Value);
 
                             // When the estimated size plus this blob would reach the flush limit,
-                            // the blob is not queued; a flush is requested instead. Keys hit after
-                            // this point in the same loop are also not queued.
+                            // a flush is requested; the blob is queued all the same and leaves
+                            // with the flushed journal.
                             if (Webapi.instance.JournalManager.IdentifyJournal.Count > 0 && Webapi.instance.JournalManager.IdentifyJournal.ApproximateJournalSizeInBytes >= this.Webapi.MaximumFlushJournalSizeInBytes - blob.LengthInJournal)
                                 flushJournal = true;
-                            else
-                                Webapi.instance.JournalManager.IdentifyJournal.Enqueue(blob);
+                            Webapi.instance.JournalManager.IdentifyJournal.Enqueue(blob);
                         }
                     }
 
@@ -88,6 +87,9 @@ namespace Xamarin.InsightsCore
         {
             lock (Webapi.instance.JournalManager.TrackJournal)
             {
+                if (table != null)
+                    Utilities.SanatizeTrackData(ref table);
+
                 Utilities.CoreLog("Tracking '" + uid + "' with (" + (table != null) + "):");
                 if (table != null)
                     foreach (var kv in table)
@@ -98,13 +100,10 @@ namespace Xamarin.InsightsCore
                 
                 bool flushJournal = false;
                 // The first blob is always queued, however large, because the check needs Count >
-                // 0. A blob that would overflow is not queued when the flush is triggered.
+                // 0. A blob that would overflow is queued and leaves with the flushed journal.
                 if (Webapi.instance.JournalManager.TrackJournal.Count > 0 && Webapi.instance.JournalManager.TrackJournal.ApproximateJournalSizeInBytes >= this.Webapi.MaximumFlushJournalSizeInBytes - trackBlob.LengthInJournal)
                     flushJournal = true;
-                else
-                {
-                    Webapi.instance.JournalManager.TrackJournal.Enqueue(trackBlob);
-                }
+                Webapi.instance.JournalManager.TrackJournal.Enqueue(trackBlob);
 
                 if (flushJournal)
                     Webapi.instance.JournalManager.Flush();
@@ -171,8 +170,7 @@ namespace Xamarin.InsightsCore
                 bool flushJournal = false;
                 if (Webapi.instance.JournalManager.ExceptionJournal.Count > 0 && Webapi.instance.JournalManager.ExceptionJournal.ApproximateJournalSizeInBytes >= this.Webapi.MaximumFlushJournalSizeInBytes - blob.LengthInJournal)
                     flushJournal = true;
-                else
-                    Webapi.instance.JournalManager.ExceptionJournal.Enqueue(blob);
+                Webapi.instance.JournalManager.ExceptionJournal.Enqueue(blob);
 
                 // After a flush the session is not saved here; otherwise it is saved on every
                 // submission.
@@ -237,6 +235,41 @@ namespace Xamarin.InsightsCore
         /// Writes the three journals in turn on the calling thread; each one writes only if it has
         /// changes.
         /// </summary>
+        /// <summary>
+        /// Moves the queued blobs into the upstream journal and returns it for sending.
+        /// </summary>
+        public Journal PullData()
+        {
+            Webapi.instance.JournalManager.Flush();
+            return Webapi.instance.JournalManager.UpstreamJournal;
+        }
+
+        /// <summary>
+        /// Hands the blobs of a journal that could not be sent back to their journals.
+        /// </summary>
+        public void ProcessJournal(Journal journal)
+        {
+            ApiBlob[] blobs;
+            lock (journal)
+            {
+                blobs = journal.ToArray();
+                journal.Clear();
+            }
+            foreach (var blob in blobs)
+            {
+                var targetJournal = Webapi.GetJournalFromCacheBlob(blob);
+                if (targetJournal != null)
+                    lock (targetJournal)
+                        targetJournal.Enqueue(blob);
+            }
+            SyncSave();
+        }
+
+        public void Dispose()
+        {
+            SyncSave();
+        }
+
         public void SyncSave()
         {
             Webapi.instance.JournalManager.TrackJournal.WriteToDisk();

@@ -80,6 +80,23 @@ namespace Xamarin.InsightsCore
 
         public string IsActiveReason { get { return "NetworkAvailability"; } }
 
+        /// <summary>
+        /// Available unless the last known state is offline, or when communication is forced.
+        /// </summary>
+        public bool IsNetworkAvailable()
+        {
+            return forceCommunication || (networkState != FuzzyNetworkState.None && networkState != FuzzyNetworkState.Offline);
+        }
+
+        /// <summary>
+        /// The platform's network changes.
+        /// </summary>
+        public event System.EventHandler<FuzzyNetworkChangeEventArgs> NetworkChanged
+        {
+            add { Device.platformServices.NetworkChanged += value; }
+            remove { Device.platformServices.NetworkChanged -= value; }
+        }
+
         static object lockObj = new object();
     }
 }

@@ -18,7 +18,7 @@ namespace Xamarin.InsightsCore
         }
     }
 
-    class PLCrashReporterHandler
+    class PLCrashReporterHandler : ICrashReporter
     {
         readonly PLCrashReporter.PLCrashReporter crashReporter;
 
@@ -57,6 +57,18 @@ namespace Xamarin.InsightsCore
             var config = new PLCrashReporterConfig (signalHandlerType, SymbolicationStrategy.None, Insights.OverrideMonoHandlers);
 
             crashReporter = new PLCrashReporter.PLCrashReporter (config);
+            SignalHelper.HookSignalHandling (() => crashReporter.EnableCrashReporter ());
+        }
+
+        /// <summary>
+        /// The pending report, read without purging it.
+        /// </summary>
+        public System.Collections.Generic.IEnumerable<byte[]> GetPendingCrashBlobs ()
+        {
+            NSError error;
+            if (HasPendingCrashReport) {
+                yield return crashReporter.LoadPendingCrashReportDataAndReturnError (out error)?.ToArray ();
+            }
         }
 
         void PurgePendingCrashReport ()

@@ -99,6 +99,27 @@ namespace Xamarin.InsightsCore
             uiObserver = new UIObserver ();
 
             AppDomain.CurrentDomain.UnhandledException += CurrentDomainOnUnhandledException;
+            System.Net.NetworkInformation.NetworkChange.NetworkAvailabilityChanged += OnReachabilityChanged;
+
+            ApplicationStatus = new ApplicationStatus (this);
+        }
+
+        public IApplicationStatus ApplicationStatus { get; }
+
+        public ICompression Compression { get; } = new DotNetFileIO ();
+
+        public IFileIO FileIO { get; } = new DotNetFileIO ();
+
+        public ICrashReporter CrashReporter => crashReporterHandler;
+
+        public void ThreadSleep (int milliseconds)
+        {
+            Thread.Sleep (milliseconds);
+        }
+
+        public IStopwatch CreateStopwatch ()
+        {
+            return new DotNetStopwatch ();
         }
 
         void OnReachabilityChanged (object sender, EventArgs eventArgs)
@@ -159,6 +180,10 @@ namespace Xamarin.InsightsCore
 
         void UIObserverOnViewControllerChanged (object sender, UIKit.UIViewController uiViewController)
         {
+            if (uiViewController == null) {
+                return;
+            }
+
             var listEvts = uiViewController.ToListOfEventDictionaries ();
             // Only the last dictionary in the list is emitted; an empty list would make Last
             // throw.
@@ -189,6 +214,11 @@ namespace Xamarin.InsightsCore
         public void DeleteFile (string filename)
         {
             File.DeleteFile (ConfigDirectory, filename);
+        }
+
+        public override string ToString ()
+        {
+            return "iOS";
         }
 
         public void LogDebug (string message)

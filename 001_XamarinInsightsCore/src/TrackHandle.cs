@@ -14,8 +14,8 @@ namespace Xamarin.InsightsCore
     }
 
     /// <summary>
-    /// Times one tracked action and collects its data; the elapsed time is stored under
-    /// "timervalue".
+    /// Times one tracked action and collects its data; the elapsed time is stored under the
+    /// duration key, and disposing the handle tracks the event.
     /// </summary>
     class TrackHandle : ITrackHandle, IDisposable
     {
@@ -23,6 +23,7 @@ namespace Xamarin.InsightsCore
 
         readonly String identifier;
         readonly IStopwatch timer;
+        readonly TrackHandleReadyEvent finishedEvent;
 
         bool finished = false;
 
@@ -33,7 +34,8 @@ namespace Xamarin.InsightsCore
 
             // The key is added up front with a null value so it is present even before the timer
             // is stopped.
-            this.dataStore["timervalue"] = null;
+            this.dataStore[Resources.TrackStrings.TrackTime.Key] = null;
+            this.finishedEvent = finishedEvent;
 
             this.timer = Device.platformServices.CreateStopwatch();
         }
@@ -56,10 +58,10 @@ namespace Xamarin.InsightsCore
             if (timer.IsRunning)
             {
                 timer.Stop();
-                dataStore["timervalue"] = timer.ElapsedMilliseconds.ToString();
+                dataStore[Resources.TrackStrings.TrackTime.Key] = timer.ElapsedMilliseconds.ToString();
             }
             else
-                dataStore.Remove("timervalue");
+                dataStore.Remove(Resources.TrackStrings.TrackTime.Key);
         }
 
         public IDictionary<String, String> Data
@@ -74,6 +76,8 @@ namespace Xamarin.InsightsCore
         /// </summary>
         public void Dispose()
         {
+            if (!finished && finishedEvent != null)
+                finishedEvent(this, new TrackHandleReadyEventArgs(identifier, dataStore));
             finished = true;
             timer.Stop();
             dataStore = null;

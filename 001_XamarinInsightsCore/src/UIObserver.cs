@@ -42,10 +42,12 @@ namespace Xamarin.InsightsCore
                 }
             }
 
-			// With no matching window this throws inside the UI task, and the fault continuation
-			// reports it.
+			// Without a split view root the first window with a root controller is followed; a
+			// program without windows has no screens to observe.
 			if (cw == null)
-				throw new Exception("Couldn't determine UIWindow to get Storyboard UI");
+				cw = windows.FirstOrDefault();
+			if (cw == null)
+				return;
 
 			this.uiWindowObserver = new UIWindowObserver(ref cw);
 

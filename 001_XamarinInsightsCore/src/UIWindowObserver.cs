@@ -46,6 +46,9 @@ namespace Xamarin.InsightsCore
 			// The previous child observer is replaced without unsubscribing its handler.
 			this.childObserver = ObserverFactory.CreateObserver(viewController);
             this.childObserver.ViewControllerChanged += ChildObserverViewControllerChanged;
+            // A plain root controller never raises its own change, so the new root is reported here.
+            if (this.childObserver is UIViewControllerObserver)
+                OnViewChanged(viewController);
 		}
 
 		void ChildObserverViewControllerChanged(object sender, UIViewController uiViewController)

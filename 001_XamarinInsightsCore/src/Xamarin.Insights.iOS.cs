@@ -11,6 +11,7 @@ namespace Xamarin.InsightsCore {
 		[MethodImpl(MethodImplOptions.NoInlining)] void Stop ();
 		[MethodImpl(MethodImplOptions.NoInlining)] void Restart ();
 		long ElapsedMilliseconds { [MethodImpl(MethodImplOptions.NoInlining)] get; }
+		bool IsRunning { get; }
 	}
 
 }
@@ -24,44 +25,49 @@ namespace Xamarin.InsightsCore {
 namespace Xamarin.InsightsCore {
 
 	internal class PortableTrackEventArgs : EventArgs {
-		/// <summary>
-		/// The constructor ignores both id and data, so the event args carry no values.
-		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)] public PortableTrackEventArgs (string id, IDictionary<string, string> data) 
 		{
+			Id = id;
+			Data = data;
 		}
+
+		public PortableTrackEventArgs () { }
+
+		public PortableTrackEventArgs (NewAppLaunchEvent launch) : this (launch.Id, launch.Data) { }
+
+		public string Id { get; set; }
+		public IDictionary<string, string> Data { get; set; }
 	}
 	internal class PortableUnhandledExceptionEventArgs : EventArgs {
 		[MethodImpl(MethodImplOptions.NoInlining)] public PortableUnhandledExceptionEventArgs (Exception exception) 
 		{
+			RealException = exception;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)] public PortableUnhandledExceptionEventArgs (Exception exception, bool disableInsights) 
 		{
+			RealException = exception;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)] public PortableUnhandledExceptionEventArgs() 
 		{
 		}
 
-		/// <summary>
-		/// The setter throws the value away, so setting Exception keeps nothing and nothing can be
-		/// read back.
-		/// </summary>
-		public Exception Exception { [MethodImpl(MethodImplOptions.NoInlining)] set { return; } }
+		public Exception Exception { [MethodImpl(MethodImplOptions.NoInlining)] set { RealException = value; } }
+
+		public Exception RealException { get; private set; }
+		public System.Collections.IDictionary ExtraData { get; set; }
 	}
 	internal class PortableCrashBlobEventArgs : EventArgs {
-		[MethodImpl(MethodImplOptions.NoInlining)] public PortableCrashBlobEventArgs (byte[] blob, string type) 
+		[MethodImpl(MethodImplOptions.NoInlining)] public PortableCrashBlobEventArgs (byte[] blob, string type = Json.CrashBlobTypes.PLCrashReporter) 
 		{
+			Blob = blob;
+			BlobType = type;
 		}
 
-		/// <summary>
-		/// Like BlobType, this setter stores nothing, and the constructor ignores its arguments
-		/// too.
-		/// </summary>
-		public byte[] Blob { [MethodImpl(MethodImplOptions.NoInlining)] set { return; } }
+		public byte[] Blob { get; set; }
 
-		public string BlobType { [MethodImpl(MethodImplOptions.NoInlining)] set { return; } }
+		public string BlobType { get; set; }
 	}
 	/// <summary>
 	/// The numbers are explicit, so renumbering would change any value that is stored or compared
@@ -72,25 +78,51 @@ namespace Xamarin.InsightsCore {
 		NetworkActive = 1,
 		HintNewData = 2,
 		HintInvalidKey = 3,
+		PingResultChange = 4,
+		BackgroundStateChange = 5,
+		TrackEvent = 6,
+		ConnectionTypeChanged = 7,
+		NewCrashExceptionDump = 8,
+		UnhandledException = 9,
+		UnobservedTaskException = 10,
+		Terminating = 11,
+		NewDataToSave = 12,
+		SuccessCommunication = 13,
+		FailedCommunication = 14,
+		NetworkTestCompleted = 15,
 	}
 	internal class FuzzyNetworkChangeEventArgs : EventArgs {
 		[MethodImpl(MethodImplOptions.NoInlining)] public FuzzyNetworkChangeEventArgs (Xamarin.InsightsCore.States.FuzzyNetworkState state) 
 		{
+			State = state;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)] public FuzzyNetworkChangeEventArgs (Xamarin.InsightsCore.States.FuzzyNetworkState state, string detailedNetworkType) 
 		{
+			State = state;
+			DetailedNetworkType = detailedNetworkType;
 		}
+
+		public Xamarin.InsightsCore.States.FuzzyNetworkState State { get; }
+		public string DetailedNetworkType { get; }
 	}
 	internal class BackgroundedChangedEventArgs : EventArgs {
 		[MethodImpl(MethodImplOptions.NoInlining)] public BackgroundedChangedEventArgs (bool isBackgrounded) 
 		{
+			CurrentState = isBackgrounded;
 		}
+
+		public bool CurrentState { get; }
 	}
 	internal class TrackHandleReadyEventArgs : EventArgs {
 		[MethodImpl(MethodImplOptions.NoInlining)] public TrackHandleReadyEventArgs (string uid, IDictionary<string, string> table) 
 		{
+			Uid = uid;
+			Table = table;
 		}
+
+		public string Uid { get; }
+		public IDictionary<string, string> Table { get; }
 	}
 	/// <summary>
 	/// The callback receives the text returned by a blob post.
@@ -144,6 +176,10 @@ namespace Xamarin.InsightsCore.Json {
 		public ExceptionMessage RawStackTrace;
 
 		public string Source;
+
+		public IDictionary<string, string> Data;
+
+		public string Severity;
 	}
 	internal class Track : Envelope {
 		public IDictionary<string, string> Properties;
@@ -382,7 +418,7 @@ namespace Xamarin.InsightsCore {
 		/// The output and length pointers must point to buffers the caller has allocated; the
 		/// return value is 0 on success.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)] [DllImport("/usr/lib/libSystem.dylib", EntryPoint = "sysctlbyname")] private static extern int sysctlbyname ([MarshalAs(UnmanagedType.LPStr)] string property, IntPtr output, IntPtr oldLen, IntPtr newp, uint newlen);
+		[MethodImpl(MethodImplOptions.NoInlining)] [DllImport("/usr/lib/libSystem.dylib", EntryPoint = "sysctlbyname")] internal static extern int sysctlbyname ([MarshalAs(UnmanagedType.LPStr)] string property, IntPtr output, ref nint oldLen, IntPtr newp, uint newlen);
 
 	}
 	/// <summary>
@@ -408,15 +444,22 @@ namespace Xamarin.InsightsCore.States {
 		Limited = 1,
 		Expensive = 2,
 		None = 3,
+		Offline = 4,
+		WiFi = 5,
+		Mobile2GOr3G = 6,
+		Mobile4G = 7,
 	}
 	internal enum CompressionMode {
 		Compress = 0,
 		Decompress = 1,
 		Uncompressed = 2,
+		UntilFail = 3,
 	}
 	internal enum CompressionType {
 		None = 0,
 		GZip = 1,
+		Uncompressed = None,
+		Gzip = GZip,
 	}
 
 }

@@ -26,6 +26,22 @@ namespace Xamarin.InsightsCore
         {
         }
 
+        public void ThreadSleep(int milliseconds)
+        {
+            System.Threading.Thread.Sleep(milliseconds);
+        }
+
+        public IStopwatch CreateStopwatch()
+        {
+            return new DebugModeStopWatch();
+        }
+
+        public ICompression Compression { get; } = new DotNetFileIO();
+        public IFileIO FileIO { get; } = new DotNetFileIO();
+        public IApplicationStatus ApplicationStatus { get { return applicationStatus ?? (applicationStatus = new ApplicationStatus(this)); } }
+        IApplicationStatus applicationStatus;
+        public ICrashReporter CrashReporter { get { return null; } }
+
         public void InjectMockEventEmitter(IMockUnhandledExceptionEventEmitter eventEmitter)
         {
         }
@@ -135,5 +151,8 @@ namespace Xamarin.InsightsCore
         /// </summary>
         public string IsActiveReason { get { return "NetworkAvailability"; } }
         public int LastCommunicationTime { set { lastCommunicationTime = value; } }
+
+        public bool IsNetworkAvailable() { return !disableCommunication; }
+        public event EventHandler<FuzzyNetworkChangeEventArgs> NetworkChanged;
     }
 }

@@ -1,5 +1,8 @@
+using System;
 using Foundation;
 using UIKit;
+using Xamarin;
+using RevealControllerExample;
 
 namespace DRARITIA
 {
@@ -10,6 +13,11 @@ namespace DRARITIA
     [Register("AppDelegate")]
     public class AppDelegate : UIApplicationDelegate
     {
+        public static FrostedViewController mainFrostedViewController;
+        public static FrostedViewController mainFrostedView { get { return mainFrostedViewController; } }
+        public static WindowManager mainWindowManager;
+        public static UINavigationController mainNavigationController;
+
         /// <summary>
         /// UIKit sets this window when the app loads its initial storyboard; it stays null
         /// otherwise.
@@ -18,6 +26,25 @@ namespace DRARITIA
         {
             get;
             set;
+        }
+
+        public override bool FinishedLaunching(UIApplication application, NSDictionary launchOptions)
+        {
+            try
+            {
+                Insights.Initialize(Environment.GetEnvironmentVariable("INSIGHTS_API_KEY") ?? XamarinInsights.ApiKey);
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex.Message);
+            }
+            DataSync.dbhelper = new DBHelper();
+            DataSync.dbhelper.SetupDatabase();
+
+            mainFrostedViewController = new FrostedViewController();
+            mainNavigationController = mainFrostedViewController;
+            mainWindowManager = new WindowManager(Window, mainFrostedViewController);
+            return true;
         }
 
         public override void OnResignActivation(UIApplication application)

@@ -1,4 +1,6 @@
+using System;
 using System.CodeDom.Compiler;
+using System.Collections.Generic;
 
 using Foundation;
 using UIKit;
@@ -11,11 +13,16 @@ namespace DRARITIA
 	[Register("CarteraClientSearchViewController")]
 	partial class CarteraClientSearchViewController : UIViewController
 	{
+		public CarteraClientSearchViewController(IntPtr handle) : base(handle)
+		{
+		}
+
 		#region UIViewController Methods
 
 		public override void ViewDidLoad()
 		{
 			base.ViewDidLoad();
+			tableMain.Source = new CarteraClientesTableSource(this);
 
 			searchMain.TextChanged += (s, e) =>
 			{
@@ -64,8 +71,23 @@ namespace DRARITIA
 
 		protected partial class CarteraClientesTableSource : UITableViewSource
 		{
+			public List<DBCliente> items = new List<DBCliente>();
+
 			public CarteraClientesTableSource(CarteraClientSearchViewController parent)
 			{
+			}
+
+			public override nint RowsInSection(UITableView tableview, nint section)
+			{
+				return items.Count;
+			}
+
+			public override UITableViewCell GetCell(UITableView tableView, NSIndexPath indexPath)
+			{
+				var cell = new UITableViewCell(UITableViewCellStyle.Subtitle, "Cell");
+				cell.TextLabel.Text = items[indexPath.Row].ClienteName;
+				cell.DetailTextLabel.Text = items[indexPath.Row].ClienteId + " " + items[indexPath.Row].City;
+				return cell;
 			}
 
 			public override void RowSelected(UITableView tableView, NSIndexPath indexPath)

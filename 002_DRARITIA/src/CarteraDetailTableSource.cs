@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Foundation;
 using UIKit;
 using CoreGraphics;
 
@@ -14,6 +15,18 @@ namespace DRARITIA
 		public CarteraDetailTableSource (List<CarteraDetailItem> data)
 		{
 			this.data = data;
+		}
+
+		public override nint RowsInSection(UITableView tableview, nint section)
+		{
+			return data.Count;
+		}
+
+		public override UITableViewCell GetCell(UITableView tableView, NSIndexPath indexPath)
+		{
+			var cell = (CarteraDetailViewCell)tableView.DequeueReusableCell("CarteraDetailViewCell");
+			cell.UpdateData(data[indexPath.Row]);
+			return cell;
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using System;
 using Foundation;
 using UIKit;
 
@@ -13,13 +14,26 @@ namespace DRARITIA
 	[Register("CarteraDetailViewCell")]
 	class CarteraDetailViewCell : UITableViewCell
 	{
+		public CarteraDetailViewCell(IntPtr handle) : base(handle)
+		{
+		}
+
 		#region Methods
 
 		public void UpdateData(CarteraDetailItem item)
 		{
+			lblDescription.Text = item.ItemDescription;
+			lblValue.Text = item.ItemValue;
+			lblValue.TextColor = item.ItemValueColor;
 		}
 
 		#endregion
+
+		[Outlet]
+		UILabel lblDescription { get; set; }
+
+		[Outlet]
+		UILabel lblValue { get; set; }
 
 		void ReleaseDesignerOutlets()
 		{

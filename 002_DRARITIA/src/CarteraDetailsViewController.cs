@@ -1,5 +1,6 @@
 using System;
 using System.CodeDom.Compiler;
+using System.Collections.Generic;
 using UIKit;
 
 using Foundation;
@@ -12,11 +13,24 @@ namespace DRARITIA
 	[Register("CarteraDetailsViewController")]
 	partial class CarteraDetailsViewController : UIViewController
 	{
+		public List<CarteraDetailItem> items;
+
+		public CarteraDetailsViewController(IntPtr handle) : base(handle)
+		{
+		}
+
 		#region UIViewController Methods
 
 		public override void ViewDidLoad()
 		{
 			base.ViewDidLoad();
+			lblTitle.Text = Title;
+			tableMain.Source = new CarteraDetailTableSource(items);
+		}
+
+		partial void btnClose_TouchUpInside(UIButton sender)
+		{
+			DismissViewController(true, null);
 		}
 
 		#endregion

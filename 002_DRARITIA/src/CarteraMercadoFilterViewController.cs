@@ -1,5 +1,6 @@
 using System;
 using System.CodeDom.Compiler;
+using System.Linq;
 
 using Foundation;
 using UIKit;
@@ -24,6 +25,32 @@ namespace DRARITIA
 			ShowFilterView();
 						
 			btnSelectMercado.SetTitle(vc.mercadoIdName, UIControlState.Normal);
+		}
+
+		public CarteraMercadoFilterViewController(IntPtr handle) : base(handle)
+		{
+		}
+
+		DropDown popup;
+
+		void ShowFilterView()
+		{
+			popup = new DropDown(btnSelectMercado, Utilities.mercadoNames);
+			popup.SelectedIndexChanged += MercadoSelected;
+		}
+
+		void DissmissPopup()
+		{
+			popup.Hide();
+		}
+
+		partial void btnApplyFilters_TouchUpInside(UIButton sender)
+		{
+			vc.mercadoIdName = btnSelectMercado.TitleLabel.Text;
+			vc.mercadoIdFilter = GlobalSettings.DBConnection.Table<DBMercado>().ToList().Where(m => m.MercadoDesc == vc.mercadoIdName).Select(m => m.MercadoId).FirstOrDefault();
+			GlobalSettings.Cartera = CarteraFilter.Region;
+			vc.DismissViewController(true, null);
+			vc.LoadRegiones();
 		}
 
 		void MercadoSelected(object s, string e)

@@ -19,6 +19,10 @@ namespace DRARITIA
 		public int regionIdFilter { get; set; }
 		public string regionIdName { get; set; }
 
+		public CarteraViewController(System.IntPtr handle) : base(handle)
+		{
+		}
+
 		public override void ViewDidLoad()
 		{
 			base.ViewDidLoad();
@@ -69,6 +73,9 @@ namespace DRARITIA
 		public override void PrepareForSegue(UIStoryboardSegue segue, NSObject sender)
 		{
 			base.PrepareForSegue(segue, sender);
+			var filter = segue.DestinationViewController as CarteraMercadoFilterViewController;
+			if (filter != null)
+				filter.vc = this;
 		}
 
 		void SetupChart()
@@ -92,20 +99,22 @@ namespace DRARITIA
 			if (tableMain.Source == null)
 				tableMain.Source = new CarteraRegionTableSource(this, 0);
 			((CarteraRegionTableSource)tableMain.Source).CurrentIndex = 0;
+			((CarteraRegionTableSource)tableMain.Source).type = 0;
 			((CarteraRegionTableSource)tableMain.Source).items = datos;
 
 			tableMain.ReloadData();
 		}
 
-		void LoadRegiones()
+		public void LoadRegiones()
 		{
 			var cartera = GlobalSettings.Cartera;
 
-			var datos = Reports.GetRegiones(Utilities.UserCurrent, cartera);
+			var datos = Reports.GetRegiones(Utilities.UserCurrent, cartera, mercadoIdFilter);
 
 			if (tableMain.Source == null)
 				tableMain.Source = new CarteraRegionTableSource(this, 1);
 			((CarteraRegionTableSource)tableMain.Source).CurrentIndex = 0;
+			((CarteraRegionTableSource)tableMain.Source).type = 1;
 			((CarteraRegionTableSource)tableMain.Source).items = datos;
 
 			tableMain.ReloadData();
@@ -212,6 +221,21 @@ namespace DRARITIA
 				this.type = type;
 			}
 
+			public override nint RowsInSection(UITableView tableview, nint section)
+			{
+				return items.Count;
+			}
+
+			public override UITableViewCell GetCell(UITableView tableView, NSIndexPath indexPath)
+			{
+				var item = items[indexPath.Row];
+				var cell = new UITableViewCell(UITableViewCellStyle.Value1, "Cell");
+				cell.TextLabel.Text = item.Name;
+				cell.DetailTextLabel.Text = string.Format("Corriente {0:C0} | 1-30 {1:C0} | 31-60 {2:C0} | 61-90 {3:C0} | 91-120 {4:C0} | +120 {5:C0} | Cartera {6:C0} | Contado {7:C0} | Crédito {8:C0}",
+					item.Corriente, item.Hasta30, item.De31Hasta60, item.De61Hasta90, item.De91Hasta120, item.Mas120, item.Cartera, item.VtasContado, item.VtasCredito);
+				return cell;
+			}
+
 			public override void AccessoryButtonTapped(UITableView tableView, NSIndexPath indexPath)
 			{
 			}			
@@ -237,6 +261,8 @@ namespace DRARITIA
 							}
 							
 							var btnTitle = items[indexPath.Row].Name;
+							parentController.mercadoIdFilter = items[indexPath.Row].CategoryId;
+							parentController.mercadoIdName = btnTitle;
 							((UIButton)item).SetTitle(items[indexPath.Row].Name, UIControlState.Normal);
 
 							((UIButton)item).TouchUpInside += (sender, e) =>
@@ -255,6 +281,10 @@ namespace DRARITIA
 				{
 					cartera = CarteraFilter.Mercado;
 					var datos = Reports.GetReportCarteraWithSKUs(Utilities.UserCurrent, items[indexPath.Row], cartera);
+					var detail = (CarteraDetailsViewController)parentController.Storyboard.InstantiateViewController("CarteraDetailsViewController");
+					detail.Title = items[indexPath.Row].Name;
+					detail.items = datos;
+					parentController.PresentViewController(detail, true, null);
 					
 				}
 			}

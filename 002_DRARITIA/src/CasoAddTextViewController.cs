@@ -26,6 +26,11 @@ namespace DRARITIA
         CasoNewCommentInfo info;
         TKDataFormEntityDataSourceHelper dataSource;
         ValidationDataFormDelegate validationDelegate;
+
+        public CasoAddTextViewController(IntPtr handle) : base(handle)
+        {
+        }
+
         public override void ViewDidLoad()
         {
             base.ViewDidLoad();

@@ -17,6 +17,8 @@ namespace DRARITIA
 		DBCaso data;
 		CasoInfo info;
 		List<DBStatusAtencion> statusAtencions;
+		UITabBar tabBar;
+		UIView PlaceholderView = new UIView { Hidden = true };
 
 		public CasoEditViewController (DBCaso data) : base ()
 		{
@@ -29,8 +31,10 @@ namespace DRARITIA
 		{
 			base.ViewDidLoad ();
 
-			// Hidden while this screen is shown and restored in ViewDidDisappear.
-			TabBarController.TabBar.Hidden = true;
+			// Hidden while this screen is shown and restored in ViewDidDisappear, when this screen
+			// may already be out of the tab bar controller.
+			tabBar = TabBarController.TabBar;
+			tabBar.Hidden = true;
 
 			info = new CasoInfo
 			{
@@ -62,6 +66,11 @@ namespace DRARITIA
 			// Saving is driven by the navigation bar's Edit button rather than by a button inside
 			// the form.
 			EditButtonItem.Clicked += Edit;
+			NavigationItem.RightBarButtonItem = EditButtonItem;
+
+			dataSource.EditorClass(typeof(TKDataFormSegmentedEditor), "StatusAtencion");
+			dataSource.EditorClass(typeof(TKDataFormDisclosureEditor), "Desc");
+			dataSource.EditorClass(typeof(TKDataFormDisclosureEditor), "Resolution");
 
 			dataSource.AddDataSourceProperty(0, "CaseNum");
 			dataSource.AddDataSourceProperty(0, "CustomerName");
@@ -93,7 +102,7 @@ namespace DRARITIA
 		{
 			base.ViewDidDisappear(animated);
 
-			TabBarController.TabBar.Hidden = false;
+			tabBar.Hidden = false;
 		}
 
 		public override void ViewDidAppear(bool animated)

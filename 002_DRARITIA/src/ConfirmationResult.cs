@@ -1,8 +1,7 @@
 namespace DRARITIA
 {
     /// <summary>
-    /// Setter-only properties let the JSON deserializer fill the fields, but nothing outside the
-    /// class can read them back.
+    /// The JSON deserializer fills the fields through these properties.
     /// </summary>
     public class ConfirmationResult
     {
@@ -11,14 +10,17 @@ namespace DRARITIA
         private string respError;
         public int Id
         {
+            get { return id; }
             set { id = value; }
         }
         public string Message
         {
+            get { return respMessage; }
             set { respMessage = value; }
         }
         public string Error
         {
+            get { return respError; }
             set { respError = value; }
         }
     }

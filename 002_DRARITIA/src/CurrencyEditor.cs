@@ -1,3 +1,4 @@
+using System;
 using TelerikUI;
 using Foundation;
 namespace DRARITIA
@@ -13,8 +14,12 @@ namespace DRARITIA
 		{
 		}
 		
+		/// <summary>
+		/// Shows the amount as money.
+		/// </summary>
 		public override void Update ()
 		{
+			PropertyValueLabel.Text = Convert.ToDecimal (Value).ToString ("C2");
 		}
 	}
 }

@@ -29,6 +29,7 @@ namespace DRARITIA
 		/// </summary>
 		[PrimaryKey]
 		public int CarteraClientesSnapshotId {
+			get { return this.carteraClientesSnapshotId; }
 			set {
 				this.carteraClientesSnapshotId = value;
 			}
@@ -39,54 +40,63 @@ namespace DRARITIA
 		/// table layout.
 		/// </summary>
 		public string SalesRepList {
+			get { return this.salesRepList; }
 			set {
 				this.salesRepList = value;
 			}
 		}
 
 		public int MercadoId {
+			get { return this.mercadoId; }
 			set {
 				this.mercadoId = value;
 			}
 		}
 
 		public string MercadoName {
+			get { return this.mercadoName; }
 			set {
 				this.mercadoName = value;
 			}
 		}
 
 		public int RegionId {
+			get { return this.regionId; }
 			set {
 				this.regionId = value;
 			}
 		}
 
 		public string RegionName {
+			get { return this.regionName; }
 			set {
 				this.regionName = value;
 			}
 		}
 
 		public int VendedorId {
+			get { return this.vendedorId; }
 			set {
 				this.vendedorId = value;
 			}
 		}
 
 		public string VendedorName {
+			get { return this.vendedorName; }
 			set {
 				this.vendedorName = value;
 			}
 		}
 
 		public int ClienteId {
+			get { return this.clienteId; }
 			set {
 				this.clienteId = value;
 			}
 		}
 
 		public string ClienteName {
+			get { return this.clienteName; }
 			set {
 				this.clienteName = value;
 			}
@@ -97,66 +107,77 @@ namespace DRARITIA
 		/// the fields these setters write.
 		/// </summary>
 		public decimal Corriente {
+			get { return this.corriente; }
 			set {
 				this.corriente = value;
 			}
 		}
 
 		public decimal Hasta30 {
+			get { return this.hasta30; }
 			set {
 				this.hasta30 = value;
 			}
 		}
 
 		public decimal De31Hasta60 {
+			get { return this.de31Hasta60; }
 			set {
 				this.de31Hasta60 = value;
 			}
 		}
 
 		public decimal De61Hasta90 {
+			get { return this.de61Hasta90; }
 			set {
 				this.de61Hasta90 = value;
 			}
 		}
 
 		public decimal De91Hasta120 {
+			get { return this.de91Hasta120; }
 			set {
 				this.de91Hasta120 = value;
 			}
 		}
 
 		public decimal Mas120 {
+			get { return this.mas120; }
 			set {
 				this.mas120 = value;
 			}
 		}
 
 		public decimal Cartera {
+			get { return this.cartera; }
 			set {
 				this.cartera = value;
 			}
 		}
 
 		public decimal VtasContado {
+			get { return this.vtasContado; }
 			set {
 				this.vtasContado = value;
 			}
 		}
 
 		public decimal VtasCredito {
+			get { return this.vtasCredito; }
 			set {
 				this.vtasCredito = value;
 			}
 		}
 
 		public DateTime LastUpdatedOnServer {
+			get { return this.lastUpdatedOnServer; }
 			set {
 				this.lastUpdatedOnServer = value;
 			}
 		}
 
 		public DateTime LastUpdatedOnLocal {
+			get { return this.lastUpdatedOnLocal; }
 			set {
 				this.lastUpdatedOnLocal = value;
 			}

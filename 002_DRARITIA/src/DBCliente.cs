@@ -30,90 +30,105 @@ namespace DRARITIA
 		/// </summary>
 		[PrimaryKey]
 		public int ClienteId {
+			get { return _ClienteId; }
 			set {
 				_ClienteId = value;
 			}
 		}
 		
 		public string SelvinixId {
+			get { return _SelvinixId; }
 			set {
 				_SelvinixId = value;
 			}
 		}
 		
 		public string ClienteName {
+			get { return _ClienteName; }
 			set {
 				_ClienteName = value;
 			}
 		}
 		
 		public string PhoneNum {
+			get { return _PhoneNum; }
 			set {
 				_PhoneNum = value;
 			}
 		}
 		
 		public string Email {
+			get { return _Email; }
 			set {
 				_Email = value;
 			}
 		}
 		
 		public string Address1 {
+			get { return _Address1; }
 			set {
 				_Address1 = value;
 			}
 		}
 		
 		public string Colonia {
+			get { return _Colonia; }
 			set {
 				_Colonia = value;
 			}
 		}
 		
 		public string City {
+			get { return _City; }
 			set {
 				_City = value;
 			}
 		}
 		
 		public string State {
+			get { return _State; }
 			set {
 				_State = value;
 			}
 		}
 		
 		public string Country {
+			get { return _Country; }
 			set {
 				_Country = value;
 			}
 		}
 		
 		public string ZipCode {
+			get { return _ZipCode; }
 			set {
 				_ZipCode = value;
 			}
 		}
 		
 		public string CurrencyCode {
+			get { return _CurrencyCode; }
 			set {
 				_CurrencyCode = value;
 			}
 		}
 		
 		public int VendedorId {
+			get { return _VendedorId; }
 			set {
 				_VendedorId = value;
 			}
 		}
 
 		public int RegionId {
+			get { return _RegionId; }
 			set {
 				_RegionId = value;
 			}
 		}
 
 		public int MercadoId {
+			get { return _MercadoId; }
 			set {
 				_MercadoId = value;
 			}
@@ -124,6 +139,7 @@ namespace DRARITIA
 		/// never null.
 		/// </summary>
 		public DateTime UltimaActualizacion {
+			get { return _UltimaActualizacion; }
 			set {
 				_UltimaActualizacion = value;
 			}

@@ -4,9 +4,10 @@ using SQLite;
 namespace DRARITIA
 {
 	/// <summary>
-	/// Adds nothing; it exists so contact forms get their own local type.
+	/// Contact forms get their own local type; FormaContactoId is the id under the screens' name.
 	/// </summary>
 	public class DBFormaContacto : WSBasicCatalog
 	{
+		public int FormaContactoId { get { return Id; } set { Id = value; } }
 	}
 }

@@ -11,7 +11,7 @@ namespace DRARITIA
     /// Owns the single SQLite connection for the app's local store. SetupDatabase must run before
     /// any other member, or database is null.
     /// </summary>
-    public class DBHelper
+    public partial class DBHelper
     {
         public SQLiteConnection database;
 
@@ -169,11 +169,11 @@ namespace DRARITIA
         public void ClearLaborVenta()
         {
             // Delete synced records older than two weeks
-            var now = DateTime.Now;
+            var limit = DateTime.Now.AddDays(-14);
 
             var toDelete = (from te in database.Table<DBLaborVenta>()
                             where (te.Synced == 1 &&
-                              te.UltimaActualizacion < now.AddDays(-14))
+                              te.UltimaActualizacion < limit)
                             select te);
 
             // The query is enumerated while rows are deleted from the same table, unlike
@@ -209,11 +209,11 @@ namespace DRARITIA
         public void ClearCaso()
         {
             // Delete synced records older than two weeks
-            var now = DateTime.Now;
+            var limit = DateTime.Now.AddDays(-14);
 
             var toDelete = (from te in database.Table<DBCaso>()
                             where (te.Synced == 1 &&
-                              te.UltimaActualizacion < now.AddDays(-14))
+                              te.UltimaActualizacion < limit)
                             select te);
 
             foreach (var d in toDelete) {
@@ -229,10 +229,10 @@ namespace DRARITIA
         public void ClearCarteraSnapshot()
         {
             // Delete snapshots older than two weeks
-            var now = DateTime.Now;
+            var limit = DateTime.Now.AddDays(-14);
 
             var toDelete = (from te in database.Table<DBCarteraSnapshot>()
-                            where (te.UltimaActualizacion < now.AddDays(-14))
+                            where (te.UltimaActualizacion < limit)
                             select te);
 
             // ToList materializes the matches before deleting, so the delete loop does not read
@@ -251,12 +251,11 @@ namespace DRARITIA
             foreach (var item in ventas)
             {
                 var db = new DBVentasAnualesMercado() {
-                    VentasAnuales = item.VentasAnuales,
+                    TotalVenta = item.TotalVenta,
                     MercadoId = item.MercadoId,
                     MercadoName = item.MercadoName,
-                    MercadoIdM = item.MercadoIdM,
-                    CambioAnualPorcentaje = item.CambioAnualPorcentaje,
-                    Quota = item.Quota,
+                    Diferencia = item.Diferencia,
+                    TotalMeta = item.TotalMeta,
                     Month = item.Month,
                     Year = item.Year,
                     UltimaActualizacion = DateTime.Now
@@ -274,14 +273,12 @@ namespace DRARITIA
             foreach (var item in ventas)
             {
                 var db = new DBVentasAnualesRegion() {
-                    VentasAnuales = item.VentasAnuales,
+                    TotalVenta = item.TotalVenta,
                     MercadoId = item.MercadoId,
-                    MercadoName = item.MercadoName,
-                    MercadoIdM = item.MercadoIdM,
-                    VentasAnualesPrior = item.VentasAnualesPrior,
+                    Diferencia = item.Diferencia,
                     RegionId = item.RegionId,
                     RegionName = item.RegionName,
-                    Quota = item.Quota,
+                    TotalMeta = item.TotalMeta,
                     Month = item.Month,
                     Year = item.Year,
                     UltimaActualizacion = DateTime.Now
@@ -298,17 +295,12 @@ namespace DRARITIA
             foreach (var item in ventas)
             {
                 var db = new DBVentasAnualesVendedor() {
-                    VentasAnuales = item.VentasAnuales,
-                    MercadoId = item.MercadoId,
-                    MercadoName = item.MercadoName,
-                    MercadoIdM = item.MercadoIdM,
-                    VentasAnualesPrior = item.VentasAnualesPrior,
+                    TotalVenta = item.TotalVenta,
+                    Diferencia = item.Diferencia,
                     RegionId = item.RegionId,
-                    RegionName = item.RegionName,
                     VendedorId = item.VendedorId,
-                    PersonName = item.PersonName,
-                    VendedorIdM = item.VendedorIdM,
-                    Quota = item.Quota,
+                    VendedorName = item.VendedorName,
+                    TotalMeta = item.TotalMeta,
                     Month = item.Month,
                     Year = item.Year,
                     UltimaActualizacion = DateTime.Now
@@ -325,27 +317,16 @@ namespace DRARITIA
             foreach (var item in ventas)
             {
                 var db = new DBVentasAnualesCliente() {
-                    VentasAnuales = item.VentasAnuales,
-                    MercadoId = item.MercadoId,
-                    MercadoName = item.MercadoName,
-                    MercadoIdM = item.MercadoIdM,
-                    VentasAnualesPrior = item.VentasAnualesPrior,
-                    RegionId = item.RegionId,
-                    RegionName = item.RegionName,
+                    TotalVenta = item.TotalVenta,
                     VendedorId = item.VendedorId,
-                    PersonName = item.PersonName,
-                    CustomerId = item.CustomerId,
-                    CustomerName = item.CustomerName,
-                    CustomerClass = item.CustomerClass,
-                    VendedorIdM = item.VendedorIdM,
-                    CustomerIdM = item.CustomerIdM,
-                    Quota = item.Quota,
+                    ClienteId = item.ClienteId,
+                    ClienteName = item.ClienteName,
                     Month = item.Month,
                     Year = item.Year,
                     UltimaActualizacion = DateTime.Now
                 };
 
-                System.Diagnostics.Debug.WriteLine("AddVentasAnualesCliente Adding DB: {0}", db.Id);
+                System.Diagnostics.Debug.WriteLine("AddVentasAnualesCliente Adding DB: {0}", db.id);
 
                 database.Insert(db);
             }
@@ -363,12 +344,13 @@ namespace DRARITIA
             {
                 var db = new DBMercado() {
                     MercadoId = m.MercadoId,
-                    MercadoIdM = m.MercadoIdM,
-                    MercadoName = m.MercadoName,
+                    SelvinixId = m.SelvinixId,
+                    MercadoDesc = m.MercadoDesc,
+                    GerenteId = m.GerenteId,
                     UltimaActualizacion = DateTime.Now
                 };
 
-                System.Diagnostics.Debug.WriteLine("AddMercado Adding DB: {0}", db.Id);
+                System.Diagnostics.Debug.WriteLine("AddMercado Adding DB: {0}", db.MercadoId);
                 database.Insert (db);
             }
             });
@@ -379,16 +361,30 @@ namespace DRARITIA
             foreach (var item in promociones)
             {
                 var db = new DBPromocion() {
-                    Status = item.Status,
-                    PromotionId = item.PromotionId,
-                    VigenciaIncio = item.VigenciaIncio,
-                    VigenciaFin = item.VigenciaFin,
-                    Description = item.Description,
-                    AttachedUrl = item.AttachedUrl,
+                    Identificador = item.Identificador,
+                    Compania = item.Compania,
+                    Familia = item.Familia,
+                    Peso = item.Peso,
+                    Color = item.Color,
+                    TipoProducto = item.TipoProducto,
+                    TipoPromocion = item.TipoPromocion,
+                    GroupCode = item.GroupCode,
+                    PrecioBase = item.PrecioBase,
+                    PrecioMasIVA = item.PrecioMasIVA,
+                    Inventarios = item.Inventarios,
+                    PagoContado = item.PagoContado,
+                    DescuentosDelCliente = item.DescuentosDelCliente,
+                    TipoCambio = item.TipoCambio,
+                    NoAplicaconotraspromociones = item.NoAplicaconotraspromociones,
+                    Pagodeflete = item.Pagodeflete,
+                    IniciaVigencia = item.IniciaVigencia,
+                    TerminaVigencia = item.TerminaVigencia,
+                    Descripcion = item.Descripcion,
+                    LastUpdatedOn = item.LastUpdatedOn,
                     UltimaActualizacion = DateTime.Now
                 };
 
-                System.Diagnostics.Debug.WriteLine("AddPromocion Adding DB: {0}", db.Id);
+                System.Diagnostics.Debug.WriteLine("AddPromocion Adding DB: {0}", db.Identificador);
 
                 database.Insert(db);
             }
@@ -400,15 +396,14 @@ namespace DRARITIA
             {
                 var db = new DBRegion() {
                     RegionId = item.RegionId,
-                    RegionName = item.RegionName,
-                    MercadoIdM = item.MercadoIdM,
-                    Nivel = item.Nivel,
-                    Rgba = item.Rgba,
-                    Area = item.Area,
+                    RegionDesc = item.RegionDesc,
+                    MercadoId = item.MercadoId,
+                    SelvinixId = item.SelvinixId,
+                    GerenteId = item.GerenteId,
                     UltimaActualizacion = DateTime.Now
                 };
 
-                System.Diagnostics.Debug.WriteLine("AddRegion Adding DB: {0}", db.Id);
+                System.Diagnostics.Debug.WriteLine("AddRegion Adding DB: {0}", db.RegionId);
 
                 database.Insert(db);
             }
@@ -419,41 +414,25 @@ namespace DRARITIA
             foreach (var item in clientes)
             {
                 var db = new DBCliente() {
-                    CustomerId = item.CustomerId,
+                    ClienteId = item.ClienteId,
                     VendedorId = item.VendedorId,
                     RegionId = item.RegionId,
                     MercadoId = item.MercadoId,
-                    CustomerName = item.CustomerName,
+                    ClienteName = item.ClienteName,
                     Address1 = item.Address1,
-                    Address2 = item.Address2,
+                    Colonia = item.Colonia,
                     City = item.City,
                     State = item.State,
-                    Zip = item.Zip,
-                    Telephone = item.Telephone,
-                    ExtensionTelephone = item.ExtensionTelephone,
-                    Cellular = item.Cellular,
-                    Fax = item.Fax,
-                    FaxExtension = item.FaxExtension,
+                    Country = item.Country,
+                    ZipCode = item.ZipCode,
+                    PhoneNum = item.PhoneNum,
                     Email = item.Email,
-                    Rfc = item.Rfc,
-                    CustomerClass = item.CustomerClass,
-                    MarbeteId = item.MarbeteId,
-                    MarbeteDescription = item.MarbeteDescription,
-                    ProductLine = item.ProductLine,
-                    PreciosEspeciales = item.PreciosEspeciales,
-                    SalePerson = item.SalePerson,
-                    SalePersonNombre = item.SalePersonNombre,
-                    UpdatedAT = item.UpdatedAT,
+                    CurrencyCode = item.CurrencyCode,
                     SelvinixId = item.SelvinixId,
-                    MercadoIdM = item.MercadoIdM,
-                    Domicilio = item.Domicilio,
-                    Demanda = item.Demanda,
-                    CreatedAt = item.CreatedAt,
-                    CreatedAtLocal = item.CreatedAtLocal,
                     UltimaActualizacion = DateTime.Now
                 };
 
-                System.Diagnostics.Debug.WriteLine("AddCliente Adding DB: {0}", db.Id);
+                System.Diagnostics.Debug.WriteLine("AddCliente Adding DB: {0}", db.ClienteId);
 
                 database.Insert(db);
             }
@@ -498,33 +477,32 @@ namespace DRARITIA
             foreach (var item in cartera)
             {
                 var db = new DBCarteraSnapshot() {
-                    CarteraSnapshotId = item.CarteraSnapshotId,
-                    CustomerId = item.CustomerId,
-                    CustomerName = item.CustomerName,
+                    CarteraClientesSnapshotId = item.CarteraClientesSnapshotId,
+                    ClienteId = item.ClienteId,
+                    ClienteName = item.ClienteName,
                     VendedorId = item.VendedorId,
+                    VendedorName = item.VendedorName,
                     RegionId = item.RegionId,
+                    RegionName = item.RegionName,
                     MercadoId = item.MercadoId,
-                    SnapshotYear = item.SnapshotYear,
-                    SnapshotMonth = item.SnapshotMonth,
-                    CurrentBalance = item.CurrentBalance,
-                    Thirty = item.Thirty,
-                    Sixty = item.Sixty,
-                    Ninety = item.Ninety,
-                    OneTwenty = item.OneTwenty,
-                    OutOfDate = item.OutOfDate,
-                    TransatDate = item.TransatDate,
-                    DiasTranscurridos = item.DiasTranscurridos,
-                    CajasTranscurridos = item.CajasTranscurridos,
-                    PuntosTranscurridos = item.PuntosTranscurridos,
-                    CustomerIdM = item.CustomerIdM,
-                    MercadoIdM = item.MercadoIdM,
-                    VendedorIdM = item.VendedorIdM,
+                    MercadoName = item.MercadoName,
+                    SalesRepList = item.SalesRepList,
+                    Corriente = item.Corriente,
+                    Hasta30 = item.Hasta30,
+                    De31Hasta60 = item.De31Hasta60,
+                    De61Hasta90 = item.De61Hasta90,
+                    De91Hasta120 = item.De91Hasta120,
+                    Mas120 = item.Mas120,
+                    Cartera = item.Cartera,
+                    VtasContado = item.VtasContado,
+                    VtasCredito = item.VtasCredito,
+                    LastUpdatedOnServer = item.LastUpdatedOnServer,
                     UltimaActualizacion = DateTime.Now
                 };
 
-                System.Diagnostics.Debug.WriteLine("AddCarteraSnapshot Adding DB: {0}", db.Id);
+                System.Diagnostics.Debug.WriteLine("AddCarteraSnapshot Adding DB: {0}", db.CarteraClientesSnapshotId);
 
-                database.Insert(db);
+                database.InsertOrReplace(db);
             }
             });
         }
@@ -612,6 +590,9 @@ namespace DRARITIA
             {
                 System.Diagnostics.Debug.WriteLine("AddLaborVenta Adding DB: {0}", item.Id);
 
+                database.Execute("DELETE FROM DBLaborVenta WHERE LaborVentaId = ?", item.LaborVentaId);
+                item.Synced = 1;
+                item.UltimaActualizacion = DateTime.Now;
                 database.Insert(item);
             }
             });
@@ -624,6 +605,11 @@ namespace DRARITIA
             {
                 System.Diagnostics.Debug.WriteLine("AddCaso Adding DB: {0}", item.Id);
 
+                // A case changed here and not yet uploaded keeps its local state.
+                if (database.ExecuteScalar<int>("SELECT COUNT(*) FROM TBLCasos WHERE CaseNum = ? AND Synced = 0", item.CaseNum) > 0) continue;
+                database.Execute("DELETE FROM TBLCasos WHERE CaseNum = ?", item.CaseNum);
+                item.Synced = 1;
+                item.UltimaActualizacion = DateTime.Now;
                 database.Insert(item);
             }
             });

@@ -4,9 +4,10 @@ using SQLite;
 namespace DRARITIA
 {
 	/// <summary>
-	/// Adds nothing; prospect types get their own local type.
+	/// Prospect types get their own local type; TipoProspectoId is the id under the screens' name.
 	/// </summary>
 	public class DBTipoProspecto : WSBasicCatalog
 	{
+		public int TipoProspectoId { get { return Id; } set { Id = value; } }
 	}
 }

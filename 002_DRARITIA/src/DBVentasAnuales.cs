@@ -25,6 +25,9 @@ namespace DRARITIA
 		public decimal TotalVenta { get; set; }
 		public decimal Diferencia { get; set; }
 		public DateTime UltimaActualizacion { get; set; }
+		[Ignore] public int Venta { get { return (int)TotalVenta; } set { TotalVenta = value; } }
+		[Ignore] public int Meta { get { return (int)TotalMeta; } set { TotalMeta = value; } }
+		[Ignore] public string Nombre { get { return RegionName; } set { RegionName = value; } }
 	}
 
 	public class WSVentasAnualesVendedor
@@ -58,6 +61,9 @@ namespace DRARITIA
 		public decimal TotalVenta { get; set; }
 		public decimal Diferencia { get; set; }
 		public DateTime UltimaActualizacion { get; set; }
+		[Ignore] public int Venta { get { return (int)TotalVenta; } set { TotalVenta = value; } }
+		[Ignore] public int Meta { get { return (int)TotalMeta; } set { TotalMeta = value; } }
+		[Ignore] public string Nombre { get { return VendedorName; } set { VendedorName = value; } }
 	}
 
 	public class WSVentasAnualesCliente
@@ -88,5 +94,7 @@ namespace DRARITIA
 		public String ClienteName { get; set; }
 		public decimal TotalVenta { get; set; }
 		public DateTime UltimaActualizacion { get; set; }
+		[Ignore] public int Venta { get { return (int)TotalVenta; } set { TotalVenta = value; } }
+		[Ignore] public string Nombre { get { return ClienteName; } set { ClienteName = value; } }
 	}
 }

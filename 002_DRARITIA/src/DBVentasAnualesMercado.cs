@@ -22,5 +22,9 @@ namespace DRARITIA
         /// Time this row was last refreshed from the service.
         /// </summary>
         public DateTime UltimaActualizacion{ get; set;}
+        // The sale, target and label under the names the sales screens read.
+        [Ignore] public int Venta { get { return (int)TotalVenta; } set { TotalVenta = value; } }
+        [Ignore] public int Meta { get { return (int)TotalMeta; } set { TotalMeta = value; } }
+        [Ignore] public string Nombre { get { return MercadoName; } set { MercadoName = value; } }
     }
 }

@@ -14,14 +14,13 @@ namespace DRARITIA
     public partial class DRARITIAService
     {
         /// <summary>
-        /// Base address for every request; it must be set before any call here, since each URI is
+        /// Base address for every request, the one service setting (Utils.URL_BASE); each URI is
         /// built by plain concatenation with no separator check.
         /// </summary>
-        public static string url;
+        public static string url { get { return Utils.URL_BASE; } set { Utils.URL_BASE = value; } }
 
         /// <summary>
-        /// Held in a static field so the completion callback in AuthenticateAsync can call
-        /// EndInvoke on the same delegate instance that began the call.
+        /// Held in a static field; AuthenticateAsync runs it on a pool thread.
         /// </summary>
         static Func<string, string, User> AuthenticateM;
 
@@ -453,13 +452,13 @@ namespace DRARITIA
         public static void AuthenticateAsync(string username, string password, Action<User> callback = null)
         {
             AuthenticateM = Authenticate;
-            AuthenticateM.BeginInvoke(username, password, asyncResult =>
+            Task.Run(() =>
             {
-                User user = AuthenticateM.EndInvoke(asyncResult);
+                User user = AuthenticateM(username, password);
 
                 if (callback != null)
                     callback(user);
-            }, null);
+            });
         }
 
         #region case sync

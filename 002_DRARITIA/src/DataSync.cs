@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Net.Http;
 using System.Collections.Generic;
@@ -13,6 +14,86 @@ namespace DRARITIA {
 /// </summary>
 public class DataSync {
 		/// <summary>
+		/// The sync after sign-in: the rows changed here go up first, the store is cleaned, then
+		/// everything the signed-in user sees comes down (annual sales for every month of this year
+		/// and the last).
+		/// </summary>
+		public async Task<int> SyncAll ()
+		{
+			await syncCasosCloud ();
+			await syncLaborVentasCloud ();
+			dbhelper.CleanDatabase (true);
+			await syncWSFormaContacto ();
+			await syncWSTipoProspecto ();
+			await syncWSProyecto ();
+			await syncWSProyectoTipo ();
+			await syncWSRangoInventario ();
+			await syncWSStatusAtencion ();
+			await syncWSPromocion ();
+			await syncWSMercado ();
+			await syncWSRegion ();
+			await syncWSUser ();
+			await syncWSCliente ();
+			await syncWSCarteraSnapshot ();
+			await syncWSCaso ();
+			await syncWSLaborVenta ();
+
+			dbhelper.ClearVentasAnualesMercado (0, 0);
+			dbhelper.ClearVentasAnualesRegion (0, 0, null);
+			dbhelper.ClearVentasAnualesVendedor (0, 0, null);
+			dbhelper.ClearVentasAnualesCliente (0, 0, null);
+			for (int year = DateTime.Now.Year - 1; year <= DateTime.Now.Year; year++) {
+				for (int month = 1; month <= 12; month++) {
+					await syncWSVentasAnualesMercado (year, month);
+					foreach (var m in dbhelper.database.Table<DBMercado> ().ToList ())
+						await syncWSVentasAnualesRegion (year, month, m.MercadoId.ToString ());
+					foreach (var r in dbhelper.database.Table<DBRegion> ().ToList ())
+						await syncWSVentasAnualesVendedor (year, month, r.RegionId.ToString ());
+					await syncWSVentasAnualesCliente (year, month, App.InMemorySettings ["sessionVendedorId"].ToString ());
+				}
+			}
+			return 1;
+		}
+
+		/// <summary>
+		/// Uploads the cases saved here since their last sync (Synced 0); each one the service took
+		/// gets its server number and is marked synced.
+		/// </summary>
+		async Task<int> syncCasosCloud ()
+		{
+			var casos = dbhelper.database.Table<DBCaso> ().Where (c => c.Synced == 0).ToList ();
+			List<CasoUpdateResult> results = await DRARITIAService.UpdateCasos (casos.Cast<WSCaso> ().ToList ());
+
+			foreach (var r in results.Where (r => r.UpdatedOK)) {
+				var caso = casos.First (c => c.CasoLocalId == r.CaseLocalId);
+				caso.CaseNum = r.CaseNum;
+				caso.Synced = 1;
+				dbhelper.UpdateCaso (caso);
+			}
+			return 1;
+		}
+
+		/// <summary>
+		/// The same for the sales labours (Synced 0), sent with their local id in LocalId.
+		/// </summary>
+		async Task<int> syncLaborVentasCloud ()
+		{
+			var labores = dbhelper.database.Table<DBLaborVenta> ().Where (l => l.Synced == 0).ToList ();
+			labores.ForEach (l => l.LocalId = l.LaborVentaLocalId);
+			List<LaborVentaUpdateResult> results = await updateLaborVentasCloudData (labores.Cast<WSLaborVenta> ().ToList ());
+
+			foreach (var r in results.Where (r => r.UpdatedOK)) {
+				var labor = labores.First (l => l.LaborVentaLocalId == r.LaborVentaLocalId);
+				labor.LaborVentaId = r.LaborVentaId;
+				labor.SyncedStatus = r.SyncType;
+				labor.SyncedOn = DateTime.Now;
+				labor.Synced = 1;
+				dbhelper.UpdateLaborVenta (labor);
+			}
+			return 1;
+		}
+
+		/// <summary>
 		/// Static and shared by every instance; it must be assigned before syncWSCarteraSnapshot
 		/// runs or that call throws.
 		/// </summary>
@@ -23,19 +104,16 @@ public class DataSync {
 			WSApiCall wscall = new WSApiCall ();
 			List<WSCarteraSnapshot> carteras = await wscall.getAllCarteras();
 
-			var carterasresult = dbhelper.SaveCarteraSnapshots(carteras);
+			dbhelper.AddCarteraSnapshot(carteras);
 
 			return 1;
 		}
 
-		 /// <summary>
-		 /// Fetches casos but stores nothing locally; the same holds for the other methods that
-		 /// only await the call.
-		 /// </summary>
 		 async Task<int> syncWSCaso ()
 		{
 			WSApiCall wscall = new WSApiCall ();
 			List<DBCaso> caso = await wscall.getAllCasos();
+			dbhelper.AddCaso(caso);
 
 			return 1;
 		}
@@ -53,6 +131,7 @@ public class DataSync {
 		{
 			WSApiCall wscall = new WSApiCall ();
 			List<DBFormaContacto> forma = await wscall.getAllFormasContacto();
+			dbhelper.AddFormaContacto(forma);
 
 			return 1;
 		}
@@ -61,6 +140,7 @@ public class DataSync {
 		{			
 			WSApiCall wscall = new WSApiCall ();
 			List<DBLaborVenta> lab = await wscall.getAllLaborVenta();
+			dbhelper.AddLaborVenta(lab);
 
 			return 1;
 		}
@@ -90,6 +170,7 @@ public class DataSync {
 		{
 			WSApiCall wscall = new WSApiCall ();
 			List<WSPromocion> prom = await wscall.getAllPromocions ();
+			dbhelper.AddPromocion(prom);
 
 			return 1;
 		}
@@ -97,6 +178,7 @@ public class DataSync {
 		{
 			WSApiCall wscall = new WSApiCall ();
 			List<DBProyecto> proy = await wscall.getAllProyectos ();
+			dbhelper.AddProycto(proy);
 
 			return 1;
 		}
@@ -104,6 +186,7 @@ public class DataSync {
 		{
 			WSApiCall wscall = new WSApiCall ();
 			List<DBProyectoTipo> proytipo = await wscall.getAllProyectoTipos ();
+			dbhelper.AddProyectoTipo(proytipo);
 
 			return 1;
 		}
@@ -111,6 +194,7 @@ public class DataSync {
 		{
 			WSApiCall wscall = new WSApiCall ();
 			List<DBRangoInventario> rango = await wscall.getAllRangoInventario ();
+			dbhelper.AddRangoInventario(rango);
 
 			return 1;
 		}
@@ -129,6 +213,7 @@ public class DataSync {
 		{
 			WSApiCall wscall = new WSApiCall ();
 			List<DBStatusAtencion> sta = await wscall.getAllStatusAtencion ();
+			dbhelper.AddStatusAtencion(sta);
 
 			return 1;
 		}
@@ -136,6 +221,7 @@ public class DataSync {
 		{
 			WSApiCall wscall = new WSApiCall ();
 			List<DBTipoProspecto> prosp = await wscall.getAllTiposProspecto ();
+			dbhelper.AddTipoProspecto(prosp);
 
 			return 1;
 		}
@@ -144,16 +230,18 @@ public class DataSync {
 		{
 			WSApiCall wscall = new WSApiCall ();
 			List<User> cloudData = await wscall.getAllVendedores ();
+			dbhelper.AddVendedor(cloudData);
 
 			return 1;
 		}
 		 /// <summary>
-		 /// Fetches by year, month and salesperson; the result is not saved locally.
+		 /// Fetches by year, month and salesperson.
 		 /// </summary>
 		 async Task<int> syncWSVentasAnualesCliente (int year, int month, string vendedorId)
 		{
 			WSApiCall wscall = new WSApiCall ();
 			List<WSVentasAnualesCliente> clientetotal = await wscall.getSumaPorVendedorPresupuesto(year,month,vendedorId);
+			dbhelper.AddVentasAnualesCliente(clientetotal);
 
 			return 1;
 		}

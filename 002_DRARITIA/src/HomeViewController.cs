@@ -12,6 +12,10 @@ namespace DRARITIA
 {
     partial class HomeViewController : UIViewController
     {
+        public HomeViewController(System.IntPtr handle) : base(handle)
+        {
+        }
+
         public override void ViewDidLoad()
         {
             base.ViewDidLoad();

@@ -12,6 +12,10 @@ namespace DRARITIA
     [Register ("InitialScreenViewController")]
     class InitialScreenViewController : UIViewController
     {
+        public InitialScreenViewController(IntPtr handle) : base(handle)
+        {
+        }
+
 		public override void ViewDidLoad ()
 		{
 			base.ViewDidLoad ();

@@ -8,6 +8,7 @@ using ObjCRuntime;
 
 using CoreGraphics;
 using CoreLocation;
+using DRARITIA.Tools;
 
 namespace DRARITIA
 {
@@ -98,14 +99,17 @@ namespace DRARITIA
 
 		public override void ViewDidLoad()
 		{
+			base.ViewDidLoad();
 		}
 
 		public override void ViewDidDisappear(bool animated)
 		{
+			base.ViewDidDisappear(animated);
 		}
 
 		public override void ViewDidAppear(bool animated)
 		{
+			base.ViewDidAppear(animated);
 		}
 
 		private void rx(object sender, EventArgs e)

@@ -8,7 +8,7 @@ using Xamarin;
 using Newtonsoft.Json;
 using CoreLocation;
 using SQLite;
-using XamDialog;
+using XamDialogs;
 using TelerikUI;
 
 
@@ -79,11 +79,18 @@ namespace DRARITIA
 	/// </summary>
 	public class DBLaborVenta : WSLaborVenta
 	{
-		[PrimaryKey]
+		[PrimaryKey, AutoIncrement]
 		public int LaborVentaLocalId { set; get; }
 		public string SyncedStatus { set; get; }
 		public DateTime? SyncedOn { set; get; }
-		public bool Dirty { set; get; }
+		// Dirty (changed here, not yet uploaded) is Synced == 0, the marker the upload and cleanup query.
+		[Ignore] public bool Dirty { set { Synced = value ? 0 : 1; } get { return Synced == 0; } }
+		public int Synced { set; get; }
+		public DateTime UltimaActualizacion { set; get; }
+		public string Telerik6ClientName { set; get; }
+		public string ResponseFileName { set; get; }
+		public string ClienteSelvinixId { set; get; }
+		[Ignore] public int Id { get { return LaborVentaLocalId; } }
 	}
 
 	/// <summary>
@@ -142,7 +149,7 @@ namespace DRARITIA
 	{
 		string pCommentario;
 		[Export ("Commentario")]
-		public string Commentario { set { pCommentario = value; } }
+		public string Commentario { set { pCommentario = value; } get { return pCommentario; } }
 	}
 
 	/// <summary>
@@ -168,6 +175,7 @@ namespace DRARITIA
 			public override void UpdateEditor (TKDataForm dataForm, TKDataFormEditor editor, TKEntityProperty property)
 			{
 				if (property.Name == "FormaContacto") {
+					(editor as TKDataFormSegmentedEditor).Source = owner.formasContacto;
 					// Asignar el evento Delegate.SelectionChanged
 					(editor as TKDataFormSegmentedEditor).SelectedSegmentChanged += delegate(object sender, EventArgs e) {
 						uint selectedIndex = (editor as TKDataFormSegmentedEditor).SelectedSegmentIndex;
@@ -205,6 +213,7 @@ namespace DRARITIA
 						}
 					};
 				} else if (property.Name == "TipoProspecto") {
+					(editor as TKDataFormSegmentedEditor).Source = owner.tipoProspecto;
 					// Asignar el evento Delegate.SelectionChanged
 					(editor as TKDataFormSegmentedEditor).SelectedSegmentChanged += delegate(object sender, EventArgs e) {
 						uint selectedIndex = (editor as TKDataFormSegmentedEditor).SelectedSegmentIndex;
@@ -268,6 +277,8 @@ namespace DRARITIA
 							owner.EntityForm.Update();
 						}
 					};
+				} else if (property.Name == "InvRollosVellalio" || property.Name == "InvRollosCompetencia") {
+					(editor as TKDataFormPickerEditor).Source = owner.rangosInventario;
 				}
 			}
 
@@ -275,7 +286,7 @@ namespace DRARITIA
 			/// The button title works as a toggle: "+" opens the pedido project modal and becomes
 			/// "-", and "-" drops the stored modal and goes back to "+".
 			/// </summary>
-			void AddProjectPedido (object sender, EventArgs e)
+			internal void AddProjectPedido (object sender, EventArgs e)
 			{
 				UIButton button = (UIButton)sender;
 				if(button.CurrentTitle.CompareTo("+") == 0) {
@@ -293,7 +304,7 @@ namespace DRARITIA
 			/// <summary>
 			/// Same toggle as AddProjectPedido, for the cotizado project kept in modalCotizado.
 			/// </summary>
-			void AddProjectCotizado (object sender, EventArgs e)
+			internal void AddProjectCotizado (object sender, EventArgs e)
 			{
 				UIButton button = (UIButton)sender;
 				if(button.CurrentTitle.CompareTo("+") == 0) {
@@ -359,6 +370,10 @@ namespace DRARITIA
 
 		CLLocationManager locMan;
 
+		public LaborVentaNewViewController (IntPtr handle) : base (handle)
+		{
+		}
+
 		/// <summary>
 		/// Raises the view did load event.
 		/// </summary>
@@ -368,7 +383,7 @@ namespace DRARITIA
 
 			#region Inicializar Arreglos
 
-			var storyboard = UIStoryboard.FromName ("MainStoryboard", NSBundle.MainBundle);
+			var storyboard = UIStoryboard.FromName ("Main", NSBundle.MainBundle);
 
 			// FormaContactoId 1 is left out of the contact type choices, and the list is sorted by
 			// description, which sets the segment order.
@@ -407,12 +422,12 @@ namespace DRARITIA
 				longitude = e.Locations[0].Coordinate.Longitude;
 			};
 
-            // Updates start only after the status changes to Authorized. No request for
-            // authorization is made in the code shown here.
+            // Updates start only after the status changes to Authorized.
             locMan.AuthorizationChanged += (object sender, CLAuthorizationChangedEventArgs e) => {
                 if (e.Status == CLAuthorizationStatus.Authorized)
                     locMan.StartUpdatingLocation();
             };
+            locMan.RequestAlwaysAuthorization ();
 
 			#endregion
 
@@ -422,6 +437,12 @@ namespace DRARITIA
 			// The form edits info through this helper, so the segment and field values are written
 			// into the same LaborVentaNewClienteInfo object.
 			this.dataSource = new TKDataFormEntityDataSourceHelper(info);
+			this.dataSource.EditorClass (typeof (TKDataFormSegmentedEditor), "FormaContacto");
+			this.dataSource.EditorClass (typeof (TKDataFormSegmentedEditor), "TipoProspecto");
+			this.dataSource.EditorClass (typeof (CallEditor), "Telefono");
+			this.dataSource.EditorClass (typeof (TKDataFormPickerEditor), "InvRollosVellalio");
+			this.dataSource.EditorClass (typeof (TKDataFormPickerEditor), "InvRollosCompetencia");
+			this.dataSource.EditorClass (typeof (CurrencyEditor), "MontoCobrado");
 
 			this.EntityForm.Style = new TKDataFormStyle ();
 			this.EntityForm.Style.BackgroundColor = Util.GetColorFromHexa(GlobalSettings.CatalogoHexaWhite);
@@ -446,6 +467,11 @@ namespace DRARITIA
 			// The entity provider is set last, after the groups that it feeds are in place.
 			this.EntityForm.EntityProvider = dataSource;
 
+			var btnGuardar = new UIButton (UIButtonType.System);
+			btnGuardar.SetTitle ("Guardar", UIControlState.Normal);
+			btnGuardar.TouchUpInside += Guardar;
+			this.View.AddSubview (btnGuardar);
+
 			#endregion
 		}
 
@@ -461,6 +487,131 @@ namespace DRARITIA
 		public override void ViewDidDisappear (bool animated)
 		{
 			base.ViewDidDisappear (animated);
+		}
+
+		/// <summary>
+		/// The form the groups are inserted into.
+		/// </summary>
+		public TKDataForm EntityForm {
+			get { return DataFormView; }
+		}
+
+		TKDataFormGroup GetEmptyGroup ()
+		{
+			return new TKDataFormGroup ("");
+		}
+
+		TKDataFormGroup GetOptionsGroup ()
+		{
+			return new TKDataFormGroup ("Opciones", "FormaContacto", "TipoProspecto");
+		}
+
+		TKDataFormGroup GetGeneralInfoGroup ()
+		{
+			return new TKDataFormGroup ("Información general", "Cliente", "Puesto", "Telefono", "Email");
+		}
+
+		TKDataFormGroup GetProductCatalogGroup ()
+		{
+			return new TKDataFormGroup ("Catálogo de productos", "DesarrolloProducto", "Pedido", "Precio", "Existencia", "Reclamo", "NA", "TrabajoEnActivo", "InvRollosVellalio", "InvRollosCompetencia");
+		}
+
+		/// <summary>
+		/// New project (none of its type stored yet): its data only.
+		/// </summary>
+		static TKDataFormGroup GetProyectoInfo (LaborVentaNewViewController owner)
+		{
+			return new TKDataFormGroup ("Proyecto nuevo", "ProductoPedido", "MontoCobrado", "Notas");
+		}
+
+		/// <summary>
+		/// Stored projects: the header's "+" opens the picker of the project for the order.
+		/// </summary>
+		static TKDataFormGroup GetProyectoInfoPedido (LaborVentaNewViewController owner)
+		{
+			var group = new TKDataFormGroup ("Proyecto", "ProductoPedido", "MontoCobrado", "Notas");
+			group.GroupView.HeaderButton = new UIButton (UIButtonType.ContactAdd);
+			group.GroupView.HeaderButton.SetTitle ("+", UIControlState.Normal);
+			group.GroupView.HeaderButton.TouchUpInside += owner.validationDelegate.AddProjectPedido;
+			return group;
+		}
+
+		static TKDataFormGroup GetProyectoInfoCotizado (LaborVentaNewViewController owner)
+		{
+			return new TKDataFormGroup ("Cotizado nuevo", "ProductoCotizado", "MontoCobrado", "Notas");
+		}
+
+		static TKDataFormGroup GetProyectoInfoCotizadoPedido (LaborVentaNewViewController owner)
+		{
+			var group = new TKDataFormGroup ("Cotizado", "ProductoCotizado", "MontoCobrado", "Notas");
+			group.GroupView.HeaderButton = new UIButton (UIButtonType.ContactAdd);
+			group.GroupView.HeaderButton.SetTitle ("+", UIControlState.Normal);
+			group.GroupView.HeaderButton.TouchUpInside += owner.validationDelegate.AddProjectCotizado;
+			return group;
+		}
+
+		static int CatalogoId<T> (string descripcion) where T : WSBasicCatalog, new()
+		{
+			return App.DatabaseConnection.Table<T> ().ToList ().First (c => c.Descripcion == descripcion).Id;
+		}
+
+		/// <summary>
+		/// Keeps the visit as filled in, with the chosen projects, to be uploaded with the labours.
+		/// </summary>
+		void Guardar (object sender, EventArgs e)
+		{
+			this.dataSource.CommitProperties ();
+			var usuario = App.InMemorySettings ["loggedUser"] as User;
+			var tipo = tipoProspecto [info.TipoProspectoId];
+			var visita = new DBLaborVenta {
+				CheckInFecha = DateTime.Now,
+				CheckInUbicacionLatitud = (decimal) latitude,
+				CheckInUbicacionLongitud = (decimal) longitude,
+				FormaContactoId = CatalogoId<DBFormaContacto> (formasContacto [info.FormaContactoId]),
+				TipoProspectoId = CatalogoId<DBTipoProspecto> (tipo),
+				ClienteNombre = info.ClienteNombre,
+				ClientePuesto = info.Puesto,
+				ClienteTelefono = info.Telefono,
+				ClienteEmail = info.Email,
+				PC_DesarrolloProductFlag = info.DesarrolloProductoFlag,
+				PC_PedidoFlag = info.PedidoFlag,
+				PC_PrecioFlag = info.PrecioFlag,
+				PC_ExistenciaFlag = info.ExistenciaFlag,
+				PC_ReclamoFlag = info.ReclamoFlag,
+				PC_NAFlag = info.NAFlag,
+				TrabajoEnActivoFlag = info.TrabajoEnActivo,
+				InventarioRangoSelvinix = CatalogoId<DBRangoInventario> (rangosInventario [info.InvRollosVellalio]),
+				InventarioRangoCompetencia = CatalogoId<DBRangoInventario> (rangosInventario [info.InvRollosCompetencia]),
+				ProyectoTipoId = tipo == "Proyecto" ? 1 : tipo == "Cotizado" ? 2 : 0,
+				CotizadoFlag = info.ProductoCotizado,
+				PedidoFlag = info.ProductoPedido,
+				MontoCobrado = (decimal) info.MontoCobrado,
+				Comentarios = info.Notas,
+				PedidoProyectoId = modalPedido?.info.ProyectoId ?? 0,
+				PedidoMetros = modalPedido?.info.Metros ?? 0,
+				CotizadoProyectoId = modalCotizado?.info.ProyectoId ?? 0,
+				CotizadoMetros = modalCotizado?.info.Metros ?? 0,
+				CreatedBy = usuario.PersonId,
+				LastUpdatedBy = usuario.PersonId,
+				CreatedOn = DateTime.Now,
+				LastUpdatedOn = DateTime.Now
+			};
+			DataSync.dbhelper.AddDBLaborVentas (visita);
+
+			var alert = UIAlertController.Create ("Visita guardada", "", UIAlertControllerStyle.Alert);
+			alert.AddAction (UIAlertAction.Create ("Ok", UIAlertActionStyle.Default, null));
+			PresentViewController (alert, true, null);
+		}
+	}
+
+	/// <summary>
+	/// The visit check-in form under the name the home menu opens it by.
+	/// </summary>
+	[Register ("ASCapturaVisitaViewController")]
+	public class ASCapturaVisitaViewController : LaborVentaNewViewController
+	{
+		public ASCapturaVisitaViewController (IntPtr handle) : base (handle)
+		{
 		}
 	}
 

@@ -23,6 +23,15 @@ namespace DRARITIA
         {
 		}
 
+		/// <summary>
+		/// The project of the visit's order ("pedido") or quote ("cotizado"); the owner keeps this
+		/// controller and reads info when the visit is saved.
+		/// </summary>
+		public LaborVentaProyectoViewController (LaborVentaNewViewController owner, string kind) : base ()
+		{
+			Title = "Proyecto " + kind;
+		}
+
 		public override void ViewDidLoad()
         {
 			base.ViewDidLoad();
@@ -38,6 +47,7 @@ namespace DRARITIA
             info = new LaborVentaNewProyecto();
 
 			dataSource = new TKDataFormEntityDataSourceHelper(DataFormView, info);
+			dataSource.EditorClass(typeof(TKDataFormPickerEditor), "ProyectoId");
 			validationDelegate = new ValidationDataFormDelegate();
             // The delegate must be attached before BuildLayout so UpdateEditor runs while the
             // editors are created.
@@ -49,6 +59,21 @@ namespace DRARITIA
 			dataSource.AddDataSourceProperty(0, "Metros");
 			dataSource.BuildLayout();
 
+			var btnAgregar = new UIButton(UIButtonType.System);
+			btnAgregar.SetTitle("Agregar", UIControlState.Normal);
+			btnAgregar.TouchUpInside += Agregar;
+			View.AddSubview(btnAgregar);
+		}
+
+		/// <summary>
+		/// Takes the chosen project (the picker gives its place in the sorted list, kept as its id)
+		/// and the metres back to the visit.
+		/// </summary>
+		void Agregar(object sender, EventArgs e)
+		{
+			dataSource.CommitProperties();
+			info.ProyectoId = GlobalSettings.DBConnection.Query<DBProyecto>("SELECT * FROM TBLProyecto").First(p => p.ProyectoDesc == proyectos[info.ProyectoId]).Id;
+			DismissViewController(true, null);
 		}
 
 		public override void DidReceiveMemoryWarning()

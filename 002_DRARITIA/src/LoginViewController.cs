@@ -19,12 +19,16 @@ namespace DRARITIA
 {
     partial class LoginViewController : UIViewController
     {
+        public LoginViewController(IntPtr handle) : base(handle)
+        {
+        }
+
         public override void ViewDidLoad()
         {
             base.ViewDidLoad();
 
             // Hide Navigation bar
-            NavigationController.SetNavigationBarHidden(true, false);
+            NavigationController?.SetNavigationBarHidden(true, false);
             AppDelegate.mainWindowManager.Push();
             // The flag is cleared before loading, so the next time this screen loads it shows
             // Update Data Base and skips the download.
@@ -70,9 +74,11 @@ namespace DRARITIA
                         var res = JsonConvert.DeserializeObject<LoginResponse>(loginResponse);
                         Utils.TOKEN = res.access_token;
                         // Stays up until the continuation in LoadCatalogues hides it.
+                        UIApplication.SharedApplication.KeyWindow.AddSubview(LoginResponse.LoadingOverlay = new Tools.LoadingOverlay(UIScreen.MainScreen.Bounds, "Cargando"));
                         LoginResponse.LoadingOverlay.Show(UIScreen.MainScreen.Bounds, "Cargando", (nfloat)0.8);
                         await Utils.GetCurrentUser(txtUsuario.Text);
                         await Utils.GetCasos(0, 10);
+                        await new DataSync().SyncAll();
 
                         // LoadCatalogues starts its own task and returns at once. This outer task
                         // therefore finishes immediately, and login continues while catalogues are

@@ -10,6 +10,8 @@ namespace DRARITIA
 	/// </summary>
 	public class Application
 	{
+		public static string strJefeVentaComercial;
+
 		// This is the main entry point of the application.
 		static void Main(string[] args)
 		{

@@ -14,11 +14,16 @@ namespace DRARITIA
     [Register("ReportesViewController")]
     public partial class ReportesViewController : UIViewController
     {
+        public ReportesViewController(IntPtr handle) : base(handle)
+        {
+        }
+
         public override async void ViewDidLoad ()
         {
             base.ViewDidLoad ();
+            tableMenu.Source = new RptMenuTableSource(new System.Collections.Generic.List<string> { "Ventas por Region", "Ventas por Vendedor", "Ventas por Categoria de Cliente", "Pronostico Venta", "Status prospeccion venta", "Ruta de Visitas" }, this);
             
-            // Utils.Indicadores is read here, before GetIndicadores is awaited below.
+            // Utils.Indicadores is read here, before GetIndicadores below refills that same list.
             Reportes reportes = new Reportes { listaDeIndicadores = Utils.Indicadores, handlerUsuarios = async () => {
                 UIStoryboard storyboard = UIStoryboard.FromName("Reportes", null);
                     ReporteEjecutivoFoundViewController view = storyboard.InstantiateViewController("ReporteEjecutivoFoundViewController") as ReporteEjecutivoFoundViewController;

@@ -9,5 +9,9 @@ namespace DRARITIA
         [Outlet]
         [GeneratedCode("iOS Designer", "1.0")]
         UITableView tableReports { get; set; }
+
+        [Outlet]
+        [GeneratedCode("iOS Designer", "1.0")]
+        UITableView tableMenu { get; set; }
     }
 }

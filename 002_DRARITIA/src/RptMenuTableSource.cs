@@ -24,6 +24,25 @@ namespace DRARITIA
 		}
 
 		#region Table Methods
+		public override nint RowsInSection (UITableView tableview, nint section)
+		{
+			return tableItems.Count;
+		}
+
+		public override UITableViewCell GetCell (UITableView tableView, NSIndexPath indexPath)
+		{
+			var cell = new UITableViewCell (UITableViewCellStyle.Default, cellIdentifier);
+			cell.TextLabel.Text = tableItems [indexPath.Row];
+			return cell;
+		}
+
+		void ShowVentas (int tab)
+		{
+			var ventas = UIStoryboard.FromName ("Main", null).InstantiateViewController ("VentasTabBarController") as UITabBarController;
+			ventas.SelectedIndex = tab;
+			AppDelegate.mainFrostedViewController.ContentViewController = ventas;
+		}
+
 		public override void AccessoryButtonTapped (UITableView tableView, NSIndexPath indexPath)
 		{
 
@@ -35,14 +54,17 @@ namespace DRARITIA
 		{
 
             // Matches the row's text exactly, so renaming a menu entry silently sends it to
-            // default. Every case currently does nothing.
+            // default. The last three have no screen yet.
             switch ((string)tableItems [indexPath.Row])
             {
                 case "Ventas por Region":
+                    ShowVentas (1);
                     break;
                 case "Ventas por Vendedor":
+                    ShowVentas (2);
                     break;
                 case "Ventas por Categoria de Cliente":
+                    ShowVentas (3);
                     break;
                 case "Pronostico Venta":
                     break;

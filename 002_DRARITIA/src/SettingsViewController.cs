@@ -18,6 +18,9 @@ namespace DRARITIA
     [Register("SettingsViewController")]
     partial class SettingsViewController : DialogViewController
     {
+        public SettingsViewController(IntPtr handle) : base(handle)
+        {
+        }
 
 
         public override async void ViewDidLoad()

@@ -1,8 +1,7 @@
 namespace DRARITIA
 {
     /// <summary>
-    /// Only PersonId can be read; the other properties are setter-only and exist for
-    /// deserialization.
+    /// A user as the service sends it (the signed-in user or a rep).
     /// </summary>
     public class User
     {
@@ -28,46 +27,57 @@ namespace DRARITIA
         }
         public string SelvinixId
         {
+            get { return selvinixId; }
             set { selvinixId = value; }
         }
         public string PersonName
         {
+            get { return personName; }
             set { personName = value; }
         }
         public string Email
         {
+            get { return email; }
             set { email = value; }
         }
         public string RoleId
         {
+            get { return roleId; }
             set { roleId = value; }
         }
         public string RoleName
         {
+            get { return roleName; }
             set { roleName = value; }
         }
         public string Username
         {
+            get { return username; }
             set { username = value; }
         }
         public int RegionId
         {
+            get { return regionId; }
             set { regionId = value; }
         }
         public string RegionName
         {
+            get { return regionName; }
             set { regionName = value; }
         }
         public int MercadoId
         {
+            get { return mercadoId; }
             set { mercadoId = value; }
         }
         public string MercadoName
         {
+            get { return mercadoName; }
             set { mercadoName = value; }
         }
         public bool ActiveFlag
         {
+            get { return activeFlag; }
             set { activeFlag = value; }
         }
     }

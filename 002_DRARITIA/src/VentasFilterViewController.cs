@@ -9,6 +9,10 @@ namespace DRARITIA
         #region Public Properties 
         public VentasViewController vc { private get; set; }
         #endregion
+        public VentasFilterViewController(IntPtr handle) : base(handle)
+        {
+        }
+
         #region Override Methods
         public override void ViewDidLoad()
         {
@@ -40,7 +44,6 @@ namespace DRARITIA
             vc.month = Utilities.GetMonthByName(btnSelectMonth.TitleLabel.Text);
             vc.year = btnSelectYear.TitleLabel.Text;
             vc.yearCliente = vc.year;
-            vc.SelectItem(0);
             vc.DismissViewController(true, null);
             vc.ReloadData(true);
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Foundation;
 using UIKit;
 
@@ -9,6 +10,10 @@ namespace DRARITIA
         #region Public Properties 
         public VentasViewController vc { private get; set; }
         #endregion
+        public VentasRegionFilterViewController(IntPtr handle) : base(handle)
+        {
+        }
+
         #region Override Methods
         public override void ViewDidLoad()
         {
@@ -53,7 +58,7 @@ namespace DRARITIA
             vc.year = btnSelectYear.TitleLabel.Text;
             vc.yearCliente = vc.year;
             vc.mercadoIdName = btnSelectMercado.TitleLabel.Text;
-            vc.SelectItem(0);
+            vc.mercadoIdFilter = GlobalSettings.DBConnection.Table<DBMercado>().ToList().Where(m => m.MercadoDesc == vc.mercadoIdName).Select(m => m.MercadoId.ToString()).FirstOrDefault();
             vc.DismissViewController(true, null);
             vc.ReloadData(true);
         }

@@ -1,3 +1,4 @@
+using System;
 using Foundation;
 using UIKit;
 
@@ -5,6 +6,10 @@ namespace DRARITIA
 {
     partial class VentasReportViewCell : UITableViewCell
     {
+        public VentasReportViewCell(IntPtr handle) : base(handle)
+        {
+        }
+
         /// <summary>
         /// C0 formats as currency with no decimals in the current culture. A sale equal to its
         /// target counts as met and shows green.

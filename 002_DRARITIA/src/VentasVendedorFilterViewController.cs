@@ -1,5 +1,6 @@
 using System;
 using System.CodeDom.Compiler;
+using System.Linq;
 
 using Foundation;
 using UIKit;
@@ -25,8 +26,44 @@ namespace DRARITIA
 			ShowFilterView();
 
 			btnSelectYear.SetTitle(Utilities.Year.ToString(), UIControlState.Normal);
-			btnSelectMonth.SetTitle(CultureInfo.CurrentCulture.DateTimeFormat.GetAbbreviatedMonthName(vc.monthIdFilter).ToUpper().Substring(0, 3), UIControlState.Normal);
+			btnSelectMonth.SetTitle(CultureInfo.CurrentCulture.DateTimeFormat.GetAbbreviatedMonthName(vc.month).ToUpper().Substring(0, 3), UIControlState.Normal);
 			btnSelectRegion.SetTitle(vc.regionIdName, UIControlState.Normal);
+		}
+
+		public VentasVendedorFilterViewController(IntPtr handle) : base(handle)
+		{
+		}
+
+		DropDown[] popups;
+
+		void ShowFilterView()
+		{
+			popups = new[] {
+				new DropDown(btnSelectYear, Utilities.ventaYears),
+				new DropDown(btnSelectMonth, Utilities.monthNames),
+				new DropDown(btnSelectRegion, ActionServicio.GetInstance().getVentasAnualesRegion(vc.year, 0, vc.month).Select(r => r.Nombre))
+			};
+			popups[0].SelectedIndexChanged += YearSelected;
+			popups[1].SelectedIndexChanged += MonthSelected;
+			popups[2].SelectedIndexChanged += RegionSelected;
+		}
+
+		void DissmissPopup()
+		{
+			foreach (var popup in popups)
+			{
+				popup.Hide();
+			}
+		}
+
+		partial void btnApplyFilters_TouchUpInside(UIButton sender)
+		{
+			vc.month = Utilities.GetMonthByName(btnSelectMonth.TitleLabel.Text);
+			vc.year = btnSelectYear.TitleLabel.Text;
+			vc.yearCliente = vc.year;
+			vc.regionIdName = btnSelectRegion.TitleLabel.Text;
+			vc.DismissViewController(true, null);
+			vc.ReloadData(true);
 		}
 
 		void YearSelected(object s, string e)

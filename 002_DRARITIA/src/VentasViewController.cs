@@ -48,11 +48,11 @@ namespace DRARITIA
 
         public string regionIdFilter { private get; set; }
 
-        public string regionIdName { private get; set; }
+        public string regionIdName { get; set; }
 
         public string vendedorIdFilter { private get; set; }
 
-        public string vendedorIdName { private get; set; }
+        public string vendedorIdName { get; set; }
 
         /// <summary>
         /// Running maximum of Venta over every list loaded. It is never reset here, so it only
@@ -73,6 +73,8 @@ namespace DRARITIA
         /// </summary>
         public VentasViewController(IntPtr handle) : base(handle)
         {            
+            month = DateTime.Today.Month;
+            year = yearCliente = Utilities.Year.ToString();
         }
         #endregion
         #region Override Methods
@@ -85,10 +87,8 @@ namespace DRARITIA
             base.ViewDidLoad();
             SetupButtons();
             SetupChart();
-            // Show runs before the list load. With reload false, the chart is drawn from whatever
-            // ventasMercados holds at that moment.
-            ShowMercado(false);
-            LoadMercados();
+            // Each tab loads its own level; the chart is drawn after the list load.
+            ReloadData(true);
         }
         #endregion
         #region Public Methods
@@ -124,7 +124,7 @@ namespace DRARITIA
         /// Drills down from the current tab to the next one. Only the filter for the tapped level
         /// is kept, and the others are cleared, so at most one level filter is active. The index is
         /// a table row, so when no filter was active row 0 is the inserted TOTAL entry. Changing
-        /// SelectedIndex switches the tab; the data is not reloaded here.
+        /// SelectedIndex switches the tab, whose controller then reloads with these filters.
         /// </summary>
         public void SelectItem(int index)
         {
@@ -160,6 +160,16 @@ namespace DRARITIA
                     TabBarController.SelectedIndex = 3;
                     break;
             }
+            // The next tab has its own controller: it takes this one's period and filters.
+            var next = (VentasViewController)TabBarController.SelectedViewController;
+            if (next != this)
+            {
+                next.month = month; next.year = year; next.yearCliente = yearCliente;
+                next.mercadoIdFilter = mercadoIdFilter; next.mercadoIdName = mercadoIdName;
+                next.regionIdFilter = regionIdFilter; next.regionIdName = regionIdName;
+                next.vendedorIdFilter = vendedorIdFilter; next.vendedorIdName = vendedorIdName;
+                next.ReloadData(true);
+            }
         }
         #endregion
         #region Private Methods
@@ -191,6 +201,14 @@ namespace DRARITIA
                 {
                     controller.vc = this;
                 }
+            }
+            if (segue.Identifier == "ToFilterVendedor")
+            {
+                ((VentasVendedorFilterViewController)segue.DestinationViewController).vc = this;
+            }
+            if (segue.Identifier == "ToFilterCliente")
+            {
+                ((VentasClienteFilterViewController)segue.DestinationViewController).vc = this;
             }
         }
 
@@ -698,7 +716,7 @@ namespace DRARITIA
                 int quitaActivate = 1;
                 var praccion = ActionServicio.GetInstance();
                 DBVentasAnualesCliente ventaCliente;
-				var url = new Uri("http://203.0.113.10:8096/Api/Client/GetGraficaVentasMensualesAñoActual/" + year + "/" + month);
+				var url = new Uri(Utils.URL_BASE + "/Api/Client/GetGraficaVentasMensualesAñoActual/" + year + "/" + month);
 				var httpRequest = (HttpWebRequest)WebRequest.Create(url);
 				httpRequest.Method = "GET";
 				httpRequest.ContentType = "application/json";
@@ -722,7 +740,7 @@ namespace DRARITIA
 
 				// Previous year is Convert.ToInt32(yearCliente) - 1. A non-numeric year throws,
 				// and the catch below handles it.
-				url = new Uri("http://203.0.113.10:8096/Api/Client/GetGraficaVentasMensualesAñoActual/" + (Convert.ToInt32(yearCliente) - 1).ToString() + "/12");
+				url = new Uri(Utils.URL_BASE + "/Api/Client/GetGraficaVentasMensualesAñoActual/" + (Convert.ToInt32(yearCliente) - 1).ToString() + "/12");
 				httpRequest = (HttpWebRequest)WebRequest.Create(url);
 				httpRequest.Method = "GET";
 				httpRequest.ContentType = "application/json";
@@ -790,6 +808,18 @@ namespace DRARITIA
                 this.parent = parent;
             }
 
+            public override nint RowsInSection(UITableView tableview, nint section)
+            {
+                return parent.ventasMercados.Count;
+            }
+
+            public override UITableViewCell GetCell(UITableView tableView, NSIndexPath indexPath)
+            {
+                var cell = (VentasReportViewCell)tableView.DequeueReusableCell("VentasReportViewCell");
+                cell.UpdateData(parent.ventasMercados[indexPath.Row]);
+                return cell;
+            }
+
             /// <summary>
             /// Only the accessory button drills down. A plain row tap just logs.
             /// </summary>
@@ -814,6 +844,18 @@ namespace DRARITIA
                 this.parent = parent;
             }
 
+            public override nint RowsInSection(UITableView tableview, nint section)
+            {
+                return parent.ventasRegiones.Count;
+            }
+
+            public override UITableViewCell GetCell(UITableView tableView, NSIndexPath indexPath)
+            {
+                var cell = (VentasReportViewCell)tableView.DequeueReusableCell("VentasReportViewCell");
+                cell.UpdateData(parent.ventasRegiones[indexPath.Row]);
+                return cell;
+            }
+
             public override void AccessoryButtonTapped(UITableView tableView, NSIndexPath indexPath)
             {
                 System.Diagnostics.Debug.WriteLine("AccessoryButtonTapped: {0}", indexPath.Row);
@@ -833,6 +875,18 @@ namespace DRARITIA
             public VendedorTableSource(VentasViewController parent)
             {
                 this.parent = parent;
+            }
+
+            public override nint RowsInSection(UITableView tableview, nint section)
+            {
+                return parent.ventasVendedores.Count;
+            }
+
+            public override UITableViewCell GetCell(UITableView tableView, NSIndexPath indexPath)
+            {
+                var cell = (VentasReportViewCell)tableView.DequeueReusableCell("VentasReportViewCell");
+                cell.UpdateData(parent.ventasVendedores[indexPath.Row]);
+                return cell;
             }
 
             public override void AccessoryButtonTapped(UITableView tableView, NSIndexPath indexPath)

@@ -2,8 +2,7 @@ using System;
 namespace DRARITIA
 {
 	/// <summary>
-	/// Client record in the web-service form. Its properties can only be set, so values are written
-	/// into it and never read back through them.
+	/// Client record in the web-service form.
 	/// </summary>
 	public class WSCliente
 	{
@@ -27,90 +26,105 @@ namespace DRARITIA
 		/// Int32 and int name the same type, so this field and its property match.
 		/// </summary>
 		public int ClienteId {
+			get { return _ClienteId; }
 			set {
 				_ClienteId = value;
 			}
 		}
 		
 		public string SelvinixId {
+			get { return _SelvinixId; }
 			set {
 				_SelvinixId = value;
 			}
 		}
 		
 		public string ClienteName {
+			get { return _ClienteName; }
 			set {
 				_ClienteName = value;
 			}
 		}
 		
 		public string PhoneNum {
+			get { return _PhoneNum; }
 			set {
 				_PhoneNum = value;
 			}
 		}
 		
 		public string Email {
+			get { return _Email; }
 			set {
 				_Email = value;
 			}
 		}
 		
 		public string Address1 {
+			get { return _Address1; }
 			set {
 				_Address1 = value;
 			}
 		}
 		
 		public string Colonia {
+			get { return _Colonia; }
 			set {
 				_Colonia = value;
 			}
 		}
 		
 		public string City {
+			get { return _City; }
 			set {
 				_City = value;
 			}
 		}
 		
 		public string State {
+			get { return _State; }
 			set {
 				_State = value;
 			}
 		}
 		
 		public string Country {
+			get { return _Country; }
 			set {
 				_Country = value;
 			}
 		}
 		
 		public string ZipCode {
+			get { return _ZipCode; }
 			set {
 				_ZipCode = value;
 			}
 		}
 		
 		public string CurrencyCode {
+			get { return _CurrencyCode; }
 			set {
 				_CurrencyCode = value;
 			}
 		}
 		
 		public int VendedorId {
+			get { return _VendedorId; }
 			set {
 				_VendedorId = value;
 			}
 		}
 
 		public int RegionId {
+			get { return _RegionId; }
 			set {
 				_RegionId = value;
 			}
 		}
 
 		public int MercadoId {
+			get { return _MercadoId; }
 			set {
 				_MercadoId = value;
 			}

@@ -38,120 +38,140 @@ namespace DRARITIA
 		private DateTime _LastUpdatedOn;
 		
 		public string Identificador {
+			get { return _Identificador; }
 			set {
 				_Identificador = value;
 			}
 		}
 		
 		public string Compania {
+			get { return _Compania; }
 			set {
 				_Compania = value;
 			}
 		}
 		
 		public string Familia {
+			get { return _Familia; }
 			set {
 				_Familia = value;
 			}
 		}
 		
 		public string Peso {
+			get { return _Peso; }
 			set {
 				_Peso = value;
 			}
 		}
 		
 		public string Color {
+			get { return _Color; }
 			set {
 				_Color = value;
 			}
 		}
 		
 		public string TipoProducto {
+			get { return _TipoProducto; }
 			set {
 				_TipoProducto = value;
 			}
 		}
 		
 		public string TipoPromocion {
+			get { return _TipoPromocion; }
 			set {
 				_TipoPromocion = value;
 			}
 		}
 		
 		public string GroupCode {
+			get { return _GroupCode; }
 			set {
 				_GroupCode = value;
 			}
 		}
 		
 		public string Descripcion {
+			get { return _Descripcion; }
 			set {
 				_Descripcion = value;
 			}
 		}
 		
 		public byte? PrecioBase {
+			get { return _PrecioBase; }
 			set {
 				_PrecioBase = value;
 			}
 		}
 		
 		public byte? PrecioMasIVA {
+			get { return _PrecioMasIVA; }
 			set {
 				_PrecioMasIVA = value;
 			}
 		}
 		
 		public byte? Inventarios {
+			get { return _Inventarios; }
 			set {
 				_Inventarios = value;
 			}
 		}
 		
 		public byte? PagoContado {
+			get { return _PagoContado; }
 			set {
 				_PagoContado = value;
 			}
 		}
 		
 		public byte? DescuentosDelCliente {
+			get { return _DescuentosDelCliente; }
 			set {
 				_DescuentosDelCliente = value;
 			}
 		}
 		
 		public byte? TipoCambio {
+			get { return _TipoCambio; }
 			set {
 				_TipoCambio = value;
 			}
 		}
 		
 		public byte? NoAplicaconotraspromociones {
+			get { return _NoAplicaconotraspromociones; }
 			set {
 				_NoAplicaconotraspromociones = value;
 			}
 		}
 		
 		public byte? Pagodeflete {
+			get { return _Pagodeflete; }
 			set {
 				_Pagodeflete = value;
 			}
 		}
 		
 		public DateTime? IniciaVigencia {
+			get { return _IniciaVigencia; }
 			set {
 				_IniciaVigencia = value;
 			}
 		}
 		
 		public DateTime? TerminaVigencia {
+			get { return _TerminaVigencia; }
 			set {
 				_TerminaVigencia = value;
 			}
 		}
 		
 		public DateTime LastUpdatedOn {
+			get { return _LastUpdatedOn; }
 			set {
 				_LastUpdatedOn = value;
 			}

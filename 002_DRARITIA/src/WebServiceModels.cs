@@ -72,16 +72,23 @@ namespace DRARITIA
 
 	/// <summary>
 	/// A case as kept on the device: the web service fields plus a local key and a device-side
-	/// change date.
+	/// change date. Its table is the one the case screens query.
 	/// </summary>
+	[Table("TBLCasos")]
 	public class DBCaso : WSCaso
 	{
 		/// <summary>
 		/// Updates find their row through this key, so it must stay the same as the stored row's.
 		/// </summary>
-		[PrimaryKey]
+		[PrimaryKey, AutoIncrement]
 		public int CasoLocalId { get; set; }
 
 		public DateTime MobileLastUpdate { get; set; }
+
+		// 1 once the service has the row as stored; a saved edit (a new DBCaso) leaves it 0 until uploaded.
+		public int Synced { get; set; }
+		public string ResponseFileName { get; set; }
+		public DateTime UltimaActualizacion { get { return MobileLastUpdate; } set { MobileLastUpdate = value; } }
+		[Ignore] public int Id { get { return CasoLocalId; } }
 	}
 }

@@ -1,0 +1,10 @@
+namespace DRARITIA
+{
+    /// <summary>
+    /// The service's monthly client sales total.
+    /// </summary>
+    public class GraficaMensualViewModel
+    {
+        public float VentasActual { get; set; }
+    }
+}
