@@ -62,7 +62,7 @@ namespace Xamarin.InsightsCore
 
 		internal Task SendUnsentReportsAsync(CancellationToken cancellationToken)
 		{
-			return Task.Run(() => communicationManager.ResetFailures(), cancellationToken);
+			return Task.Run(() => communicationManager?.ResetFailures(), cancellationToken);
 		}
 
 		/// <summary>

@@ -437,7 +437,7 @@ namespace Xamarin.InsightsCore
 			return new List<IDictionary<string, string>> { new Dictionary<string, string> {
 				{ UIChanged.Title, controller.Title ?? controller.GetType().Name },
 				{ UIChanged.Handle, controller.Handle.ToString() },
-				{ UIChanged.NibName, null /*TMPNIB*/ }
+				{ UIChanged.NibName, controller.NibName }
 			} };
 		}
 	}

@@ -21,7 +21,8 @@ namespace UIKit
 		readonly List<UIViewController> children = new List<UIViewController> ();
 
 		public UIViewController () { }
-		public UIViewController (string nibName, NSBundle bundle) { }
+		public UIViewController (string nibName, NSBundle bundle) { NibName = nibName; }
+		public string NibName { get; }
 		protected UIViewController (IntPtr handle) : base (handle) { }
 
 		public UIView View {
