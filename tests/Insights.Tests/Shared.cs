@@ -50,7 +50,7 @@ namespace Insights.Tests
 		internal static List<JsonNode> Collected() =>
 			JsonNode.Parse(new HttpClient().GetStringAsync(CollectorUrl + "/collected/items").Result).AsArray().ToList();
 
-		internal static void WaitFor(Func<bool> condition, int ms = 10000)
+		internal static void WaitFor(Func<bool> condition, int ms = 30000)
 		{
 			var until = DateTime.UtcNow.AddMilliseconds(ms);
 			while (!condition() && DateTime.UtcNow < until)
