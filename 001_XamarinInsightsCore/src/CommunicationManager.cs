@@ -14,6 +14,7 @@ namespace Xamarin.InsightsCore
 		volatile MessageProcessor messageProcessor;
 		volatile CommunicationWorker communicationWorker;
         readonly object communicationWorkerLock; 
+        readonly object communicationTaskLock = new object();
 
         readonly INetworkAvailability networkAvailability;
 
@@ -84,25 +85,30 @@ namespace Xamarin.InsightsCore
 		private void OnNewDataToSave(MessageBusEvent name, object data)
 		{
 		    // Only one upload task runs at a time; a later trigger is remembered and runs after
-		    // it, as does a retry after network faults.
-		    if (communicationTask == null)
-		        communicationTask = Task
-		            .Factory
-		            .StartNew(QueueData)
-		            .ContinueWith(updateTask =>
-		            {
-		                communicationTask = null;
-		                // Task exceptions are swallowed so a failed upload never becomes an
-		                // unobserved task exception.
-		                updateTask.IgnoreExceptions();
-		                if ((communicationQueued || networkFaults > 0) && !disposedValue)
+		    // it, as does a retry after network faults. The lock keeps a trigger from slipping
+		    // between the continuation's check and its clearing of the field.
+		    lock (communicationTaskLock)
+		        if (communicationTask == null)
+		            communicationTask = Task
+		                .Factory
+		                .StartNew(QueueData)
+		                .ContinueWith(updateTask =>
 		                {
-		                    communicationQueued = false;
-		                    OnNewDataToSave(name, null);
-		                }
-		            });
-		    else
-		        communicationQueued = true;
+		                    // Task exceptions are swallowed so a failed upload never becomes an
+		                    // unobserved task exception.
+		                    updateTask.IgnoreExceptions();
+		                    lock (communicationTaskLock)
+		                    {
+		                        communicationTask = null;
+		                        if ((communicationQueued || networkFaults > 0) && !disposedValue)
+		                        {
+		                            communicationQueued = false;
+		                            OnNewDataToSave(name, null);
+		                        }
+		                    }
+		                });
+		        else
+		            communicationQueued = true;
 		}
 
 		private void OnNetworkTestCompleted(MessageBusEvent name, object data)

@@ -34,16 +34,17 @@ namespace Xamarin.InsightsCore
         /// <summary>
         /// Moves every queued blob into the upstream journal, which is written to disk at once.
         /// </summary>
-        public void Flush()
+        public void Flush(bool wait = false)
         {
             // A journal another thread is filling right now is left for the next flush, so two
-            // threads flushing from inside different journal locks cannot wait on each other. The
-            // journals are emptied only once the upstream journal is on disk.
+            // threads flushing from inside different journal locks cannot wait on each other; the
+            // upload, which holds no journal, waits for it. The journals are emptied only once the
+            // upstream journal is on disk.
             var held = new List<Journal>();
             try
             {
                 foreach (var journal in new[] { IdentifyJournal, TrackJournal, ExceptionJournal })
-                    if (Monitor.TryEnter(journal))
+                    if (Monitor.TryEnter(journal, wait ? Timeout.Infinite : 0))
                         held.Add(journal);
                 lock (UpstreamJournal)
                 {

@@ -240,7 +240,7 @@ namespace Xamarin.InsightsCore
         /// </summary>
         public Journal PullData()
         {
-            Webapi.instance.JournalManager.Flush();
+            Webapi.instance.JournalManager.Flush(true);
             return Webapi.instance.JournalManager.UpstreamJournal;
         }
 

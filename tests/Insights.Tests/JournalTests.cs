@@ -15,13 +15,17 @@ namespace Insights.Tests
 		{
 			var key = Key('r');
 			var down = new FakePoster { Fail = Down };
+			CommunicationManager firstCommunication;
 			using (var first = new TestCore(key, down)) {
+				firstCommunication = first.Communication;
 				first.Core.MessageProcessor.Track("kept while down");
 				first.Core.MessageProcessor.Identify("ana-restart", "Role", "Vendedor");
 				// Each journal has a file of its own.
 				string Files() => string.Join(" ", Directory.GetFiles(Xamarin.Insights.ApplicationInformation.DataPath, "*" + key + "*"));
 				WaitFor(() => down.Attempts > 0 && Files().Contains(".identify.json") && Files().Contains(".track.json"));
 			}
+			// A restart ends the old process; here its upload thread is let finish before the new core reads the files.
+			WaitFor(() => Field<Task>(firstCommunication, "communicationTask")?.IsCompleted != false);
 
 			using (var second = new TestCore(key)) {
 				WaitFor(() => second.Poster.Sent("ana-restart") && second.Poster.Sent("kept while down"));
