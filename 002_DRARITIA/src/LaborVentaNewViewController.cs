@@ -529,11 +529,7 @@ namespace DRARITIA
 		/// </summary>
 		static TKDataFormGroup GetProyectoInfoPedido (LaborVentaNewViewController owner)
 		{
-			var group = new TKDataFormGroup ("Proyecto", "ProductoPedido", "MontoCobrado", "Notas");
-			group.GroupView.HeaderButton = new UIButton (UIButtonType.ContactAdd);
-			group.GroupView.HeaderButton.SetTitle ("+", UIControlState.Normal);
-			group.GroupView.HeaderButton.TouchUpInside += owner.validationDelegate.AddProjectPedido;
-			return group;
+			return WithAddButton (new TKDataFormGroup ("Proyecto", "ProductoPedido", "MontoCobrado", "Notas"), owner.validationDelegate.AddProjectPedido);
 		}
 
 		static TKDataFormGroup GetProyectoInfoCotizado (LaborVentaNewViewController owner)
@@ -543,10 +539,14 @@ namespace DRARITIA
 
 		static TKDataFormGroup GetProyectoInfoCotizadoPedido (LaborVentaNewViewController owner)
 		{
-			var group = new TKDataFormGroup ("Cotizado", "ProductoCotizado", "MontoCobrado", "Notas");
+			return WithAddButton (new TKDataFormGroup ("Cotizado", "ProductoCotizado", "MontoCobrado", "Notas"), owner.validationDelegate.AddProjectCotizado);
+		}
+
+		static TKDataFormGroup WithAddButton (TKDataFormGroup group, EventHandler add)
+		{
 			group.GroupView.HeaderButton = new UIButton (UIButtonType.ContactAdd);
 			group.GroupView.HeaderButton.SetTitle ("+", UIControlState.Normal);
-			group.GroupView.HeaderButton.TouchUpInside += owner.validationDelegate.AddProjectCotizado;
+			group.GroupView.HeaderButton.TouchUpInside += add;
 			return group;
 		}
 
