@@ -137,7 +137,7 @@ namespace Xamarin.InsightsCore
 			// Waits up to 10 seconds for a pending crash report notice; only a signal in time runs
 			// the crash analysis step.
 			if (blockOnStartupCrashes) {
-				var cde = new ManualResetEvent(false);
+				using var cde = new ManualResetEvent(false);
 
 				Insights.HasPendingCrashReportEventHandler hpcre = null;
 				hpcre = delegate {

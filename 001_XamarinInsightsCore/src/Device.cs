@@ -20,10 +20,10 @@ namespace Xamarin.InsightsCore
                 {
                     // When leaving the debug services, the current session is saved first so that
                     // journal data queued under them is written before the real platform takes
-                    // over.
+                    // over; before a core is created or initialized there is none to save.
                     if (platformServices is DebugModePlatformServices)
                     {
-                        core.JournalManager.SaveCurrentSession();
+                        core?.JournalManager?.SaveCurrentSession();
                     }
                     Device.platformServices = value;
 

@@ -210,9 +210,7 @@ namespace Xamarin.InsightsCore
 
         public static long TotalMemory {
             get {
-                // The helper's result passes through int before widening to long, so it is held to
-                // the int range.
-                var totalMemory = (int) MemoryHelper.GetTotalMemoryUsed ();
+                var totalMemory = MemoryHelper.GetTotalMemoryUsed ();
                 return totalMemory;
             }
         }

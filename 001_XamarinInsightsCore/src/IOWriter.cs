@@ -66,9 +66,8 @@ namespace Xamarin.InsightsCore
             catch (DirectoryNotFoundException e)
             {
                 // The parent directory is rebuilt from the path for the diagnostic. For
-                // "/data/app/j.json" the pieces are data, app and j.json, giving "data/app"
-                // without a leading slash.
-                var splits = fileName.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+                // "/data/app/j.json" the pieces are "", data, app and j.json, giving "/data/app".
+                var splits = fileName.Split('/');
 
                 var path = String.Join("/", splits.Take(splits.Count() - 1));
 

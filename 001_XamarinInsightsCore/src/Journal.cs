@@ -17,8 +17,8 @@ namespace Xamarin.InsightsCore
         public int Timestamp;
         bool changeSinceLastWrite = false;
         /// <summary>
-        /// Volatile because Enqueue sets it without taking queueLock while WriteToDisk reads and
-        /// clears it under the lock.
+        /// Set by Enqueue and read and cleared by WriteToDisk, both under queueLock, so a blob
+        /// queued during a write is not marked as saved.
         /// </summary>
         volatile bool dirty = false;
         
@@ -190,16 +190,19 @@ namespace Xamarin.InsightsCore
         #region Explicit Overrides --------------------------------------------------------------------------------------------------
         internal new void Enqueue(ApiBlob blob)
         {
-            // Each blob gets the current timestamp as its index, and the timestamp then advances,
-            // so indices in one journal are consecutive.
-            blob.entryIndex = Timestamp++;
-            
-            // SequenceProcess runs before queuing, so the blob is in its final state when the
-            // journal is serialised.
-            blob.SequenceProcess();
+            lock (queueLock)
+            {
+                // Each blob gets the current timestamp as its index, and the timestamp then advances,
+                // so indices in one journal are consecutive.
+                blob.entryIndex = Timestamp++;
 
-            base.Enqueue(blob);
-            dirty = true;
+                // SequenceProcess runs before queuing, so the blob is in its final state when the
+                // journal is serialised.
+                blob.SequenceProcess();
+
+                base.Enqueue(blob);
+                dirty = true;
+            }
         }
 
         /// <summary>
@@ -208,8 +211,11 @@ namespace Xamarin.InsightsCore
         /// </summary>
         public new void Clear()
         {
-            base.Clear();
-            DeleteFile();
+            lock (queueLock)
+            {
+                base.Clear();
+                DeleteFile();
+            }
         }
         #endregion
 

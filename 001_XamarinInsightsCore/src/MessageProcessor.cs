@@ -151,11 +151,10 @@ namespace Xamarin.InsightsCore
 
                 var d = new Dictionary<string, string>();
                 
-                // Extra data is flattened to strings; a null value in extraData throws here on
-                // ToString.
+                // Extra data is flattened to strings; a null value stays null.
                 if (extraData != null)
                     foreach (var key in extraData.Keys)
-                        d[key.ToString()] = extraData[key].ToString();
+                        d[key.ToString()] = extraData[key]?.ToString();
 
                 // The derived fields are written after the extra data, so they overwrite any
                 // caller keys with the same names.
@@ -232,10 +231,6 @@ namespace Xamarin.InsightsCore
         }
 
         /// <summary>
-        /// Writes the three journals in turn on the calling thread; each one writes only if it has
-        /// changes.
-        /// </summary>
-        /// <summary>
         /// Moves the queued blobs into the upstream journal and returns it for sending.
         /// </summary>
         public Journal PullData()
@@ -270,6 +265,10 @@ namespace Xamarin.InsightsCore
             SyncSave();
         }
 
+        /// <summary>
+        /// Writes the three journals in turn on the calling thread; each one writes only if it has
+        /// changes.
+        /// </summary>
         public void SyncSave()
         {
             Webapi.instance.JournalManager.TrackJournal.WriteToDisk();

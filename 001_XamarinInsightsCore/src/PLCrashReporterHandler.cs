@@ -71,7 +71,7 @@ namespace Xamarin.InsightsCore
             }
         }
 
-        void PurgePendingCrashReport ()
+        internal void PurgePendingCrashReport ()
         {
             crashReporter.PurgePendingCrashReport ();
         }

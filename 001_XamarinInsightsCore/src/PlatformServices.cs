@@ -237,17 +237,16 @@ namespace Xamarin.InsightsCore
                 return;
             }
 
-            // The blob is raised before the messages below are printed, so they only describe the
-            // handling and do not change whether it was sent.
-            HandlePendingCrashReporterReport ();
-
             if (Traits.AppleDebuggerAttached) {
                 Console.WriteLine ("Xamarin.Insights: Ignoring Previous Crash Because Debugger was Attached");
             } else if (Insights.BuildInfo != null && Insights.BuildInfo.Configuration != null && Insights.BuildInfo.Configuration.ToLowerInvariant ().Contains ("debug")) {
                 Console.WriteLine ("Xamarin.Insights: Ignoring Previous Crash Because Build Configuration is set to: {0}", Insights.BuildInfo.Configuration);
             } else {
                 Console.WriteLine ("Xamarin.Insights: Reporting Previous Crash");
+                HandlePendingCrashReporterReport ();
             }
+            // An ignored crash is purged unsent; a reported one was purged as it was read.
+            crashReporterHandler.PurgePendingCrashReport ();
         }
 
         void CurrentDomainOnUnhandledException (object sender, UnhandledExceptionEventArgs unhandledExceptionEventArgs)

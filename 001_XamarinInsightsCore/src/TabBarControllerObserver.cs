@@ -51,14 +51,19 @@ namespace Xamarin.InsightsCore
         {
             var newChild = change.NewValue as UIViewController;
 
+            // HookUpChildViewChangeEvent reports the new tab, or the view its nested observer
+            // shows.
             HookUpChildViewChangeEvent (newChild);
-            // When the new tab has no nested observer, it is raised once inside
-            // HookUpChildViewChangeEvent and again here.
-            OnViewChanged (newChild);
         }
 
         void HookUpChildViewChangeEvent (UIViewController viewController)
         {
+            // The observer of the tab left behind stops forwarding its changes.
+            if (childObserver != null) {
+                childObserver.ViewControllerChanged -= ChildObserverViewControllerChanged;
+                childObserver.Dispose ();
+            }
+
             if (viewController == null) {
                 childObserver = null;
                 return;

@@ -2,14 +2,18 @@ using System;
 using System.Text;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
+using System.Text.Encodings.Web;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 
 namespace Xamarin.InsightsCore
 {
     /// <summary>
     /// A minimal reflection-based JSON writer. recursionLevel limits nesting depth; uint.MaxValue
-    /// is the default and means only the opening bracket is emitted.
+    /// is the default and means no content is written: SerializeSomething then emits only the
+    /// opening bracket of a list or dictionary, and an object is left empty.
     /// </summary>
     static class TinyJson
     {
@@ -28,8 +32,8 @@ namespace Xamarin.InsightsCore
 
         #region Stylization ----------------------------------------------------------------------------------------------------------
         /// <summary>
-        /// Tabs and the given text are written only when Indent is set, so unindented output has no
-        /// whitespace and no brackets from these helpers.
+        /// Tabs are written only when Indent is set, so unindented output has no whitespace from
+        /// these helpers; the given text, a bracket, is always written.
         /// </summary>
         static void PreStylize(ref StringBuilder builder, int indent, JsonOptions options, string preStyle = "")
         {
@@ -37,9 +41,9 @@ namespace Xamarin.InsightsCore
             {
                 for (int i = 0; i < indent; ++i)
                     builder.Append('\t');
-
-                builder.Append(preStyle);
             }
+
+            builder.Append(preStyle);
         }
 
         /// <summary>
@@ -89,8 +93,9 @@ namespace Xamarin.InsightsCore
                     SerializeDictionary(ref builder, value as IDictionary, recursionLevel - 1, indent, options);
                 else
                 {
+                    builder.Append('{');
                     SerializeString(ref builder, TinyJson.MaxRecursionLevelReached);
-                    builder.Append(": 1");
+                    builder.Append(": 1}");
                 }
             }
             else if (value is IEnumerable)
@@ -101,8 +106,9 @@ namespace Xamarin.InsightsCore
                     SerializeEnumerable(ref builder, value as IEnumerable, recursionLevel - 1, indent, options);
                 else
                 {
+                    builder.Append('{');
                     SerializeString(ref builder, TinyJson.MaxRecursionLevelReached);
-                    builder.Append(": 1");
+                    builder.Append(": 1}");
                 }
             }
             else
@@ -124,7 +130,7 @@ namespace Xamarin.InsightsCore
             {
                 PreStylize(ref builder, indent, options, "{");
 
-                var fields = obj.GetType().GetFields();
+                var fields = obj.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance);
                 // An object with no public fields is written as the limit marker rather than as an
                 // empty object.
                 if (fields.Length == 0)
@@ -133,6 +139,7 @@ namespace Xamarin.InsightsCore
                     builder.Append(": 1");
 
                     PostStylize(ref builder, options);
+                    PreStylize(ref builder, indent, options, "}");
                     return;
                 }
 
@@ -143,37 +150,39 @@ namespace Xamarin.InsightsCore
                 for (int i = 0; i < fields.Length; ++i)
                 {
                     var field = fields[i];
+                    var start = builder.Length;
                     try
                     {
-                        // Null fields are skipped. A comma is added based on position, so a
-                        // skipped last field can leave a trailing comma.
+                        // Null fields are skipped; a comma goes before every entry but the first.
                         if (field.GetValue(obj) != null)
                         {
-                            hadEntries = true;
+                            if (hadEntries)
+                                builder.Append(',');
                             PreStylize(ref builder, indent + 1, options);
                             SerializeString(ref builder, field.Name);
                             builder.Append(": ");
                             // The field value is serialised one level lower, so depth 2 includes
                             // the fields of fields but not beyond.
                             SerializeSomething(ref builder, field.GetValue(obj), recursionLevel - 1, indent + 1, options);
-                            if (i != fields.Length - 1)
-                                builder.Append(',');
 
                             PostStylize(ref builder, options);
+                            hadEntries = true;
                         }
                     }
                     catch (TargetInvocationException)
                     {
-                        // A field getter that throws removes the last two characters written,
-                        // assumed to be a comma and a newline from the previous field.
-                        builder.Length -= 2; //removes ',' & '\n'
+                        // A field getter that throws removes what this field wrote.
+                        builder.Length = start;
                         //rollback as its malformed therefore it wouldn't deserialize properly anyway (this happens on Windows Phone, not sure why)
                         continue;
                     }
                 }
 
                 if (!hadEntries)
+                {
                     SerializeString(ref builder, TinyJson.MaxRecursionLevelReached);
+                    builder.Append(": 1");
+                }
             }
             else
             {
@@ -206,7 +215,7 @@ namespace Xamarin.InsightsCore
             if (builder == null)
                 builder = new StringBuilder();
 
-            builder.Append("\" " + str + " \"");
+            SerializeString(ref builder, str);
         }
 
         static void SerializeString(ref StringBuilder builder, char str)
@@ -219,8 +228,9 @@ namespace Xamarin.InsightsCore
             if (builder == null)
                 builder = new StringBuilder();
 
-            // The text is written between quotes as it is, without escaping.
-            builder.Append("\"" + str + "\"");
+            // The text is written between quotes, with quotes, backslashes and control characters
+            // escaped.
+            builder.Append("\"" + JsonEncodedText.Encode(str, JavaScriptEncoder.UnsafeRelaxedJsonEscaping) + "\"");
         }
 
         static void SerializeNumber(ref StringBuilder builder, float number)
@@ -228,8 +238,8 @@ namespace Xamarin.InsightsCore
             if (builder == null)
                 builder = new StringBuilder();
 
-            // Numbers are appended with StringBuilder's current-culture formatting.
-            builder.Append(number);
+            // Numbers are written with the invariant culture's decimal point.
+            builder.Append(number.ToString(CultureInfo.InvariantCulture));
         }
 
         static void SerializeNumber(ref StringBuilder builder, double number)
@@ -237,7 +247,7 @@ namespace Xamarin.InsightsCore
             if (builder == null)
                 builder = new StringBuilder();
 
-            builder.Append(number);
+            builder.Append(number.ToString(CultureInfo.InvariantCulture));
         }
 
         static void SerializeNumber(ref StringBuilder builder, int number)
@@ -316,12 +326,12 @@ namespace Xamarin.InsightsCore
 
                     if (it.Current == null)
                         builder.Append("null");
-                    else if (it.Current is IEnumerable)
+                    else if (it.Current is IEnumerable && !(it.Current is string))
                         SerializeEnumerable(ref builder, it.Current as IEnumerable, recursionLevel - 1, indent, options);
                     else if (it.Current is IEnumerator)
                         SerializeEnumerable(ref builder, new EnumeratorTouch((it.Current as IEnumerator)), recursionLevel - 1, indent, options);
                     else
-                        SerializeObject(ref builder, it.Current, recursionLevel, indent + 1, options);
+                        SerializeSomething(ref builder, it.Current, recursionLevel, indent + 1, options);
 
                     next = it.MoveNext();
                     if (next)
@@ -336,11 +346,10 @@ namespace Xamarin.InsightsCore
             }
             else
             {
-                // At level zero the marker is opened with a brace but closed with the bracket
-                // below.
-                PreStylize(ref builder, indent, options, "{");
+                // At level zero the marker object is written inside the brackets.
+                PreStylize(ref builder, indent, options, "[{");
                 SerializeString(ref builder, TinyJson.MaxRecursionLevelReached);
-                builder.Append(": 1");
+                builder.Append(": 1}");
                 PostStylize(ref builder, options);
             }
             PreStylize(ref builder, indent, options, "]");
@@ -379,12 +388,12 @@ namespace Xamarin.InsightsCore
                         builder.Append("null");
                     else if (value is IDictionary)
                         SerializeDictionary(ref builder, value as IDictionary, recursionLevel - 1, indent, options);
-                    else if (value is IEnumerable)
+                    else if (value is IEnumerable && !(value is string))
                         SerializeEnumerable(ref builder, value as IEnumerable, recursionLevel - 1, indent, options);
                     else if (value is IEnumerator)
                         SerializeEnumerable(ref builder, new EnumeratorTouch((value as IEnumerator)), recursionLevel - 1, indent, options);
                     else
-                        SerializeObject(ref builder, value, recursionLevel, indent + 1, options);
+                        SerializeSomething(ref builder, value, recursionLevel, indent + 1, options);
 
                     next = it.MoveNext();
                     if (next)
@@ -394,7 +403,10 @@ namespace Xamarin.InsightsCore
                 }
 
                 if (!hadEntries)
+                {
                     SerializeString(ref builder, TinyJson.MaxRecursionLevelReached);
+                    builder.Append(": 1");
+                }
             }
             else
             {

@@ -54,13 +54,13 @@ namespace Xamarin.InsightsCore
                 throw new TrackAlreadyFired();
 
             // Stopping a timer that never started removes the key, so no zero duration is
-            // reported.
+            // reported; a second Stop keeps the time of the first.
             if (timer.IsRunning)
             {
                 timer.Stop();
                 dataStore[Resources.TrackStrings.TrackTime.Key] = timer.ElapsedMilliseconds.ToString();
             }
-            else
+            else if (dataStore.TryGetValue(Resources.TrackStrings.TrackTime.Key, out var elapsed) && elapsed == null)
                 dataStore.Remove(Resources.TrackStrings.TrackTime.Key);
         }
 

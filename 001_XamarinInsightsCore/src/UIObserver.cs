@@ -14,8 +14,9 @@ namespace Xamarin.InsightsCore
 		private IUIObserver uiWindowObserver;
 
 		public event EventHandler<UIViewController> ViewControllerChanged;
-		public bool hasChildren { get { return uiWindowObserver.hasChildren; } }
-		public UIViewController CurrentView { get { return uiWindowObserver.CurrentView; } }
+		// Until the UI task has found a window there is nothing to observe.
+		public bool hasChildren { get { return uiWindowObserver?.hasChildren ?? false; } }
+		public UIViewController CurrentView { get { return uiWindowObserver?.CurrentView; } }
 		public IUIObserver CurrentUIObserver { get { return uiWindowObserver; } }
 
 

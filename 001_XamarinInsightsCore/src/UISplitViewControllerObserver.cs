@@ -43,7 +43,11 @@ namespace Xamarin.InsightsCore
 
 		public void Dispose()
 		{
-			
+			if (this.childObserver != null)
+			{
+				this.childObserver.ViewControllerChanged -= ChildObserverViewControllerChanged;
+				this.childObserver.Dispose();
+			}
 		}
 
 		protected virtual void OnViewChanged(UIViewController view)

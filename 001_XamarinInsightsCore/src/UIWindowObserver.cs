@@ -43,7 +43,12 @@ namespace Xamarin.InsightsCore
 
 		private void HookUpChildViewChangeEvent(UIViewController viewController)
 		{
-			// The previous child observer is replaced without unsubscribing its handler.
+			// The previous child observer stops forwarding before it is replaced.
+			if (this.childObserver != null)
+			{
+				this.childObserver.ViewControllerChanged -= ChildObserverViewControllerChanged;
+				this.childObserver.Dispose();
+			}
 			this.childObserver = ObserverFactory.CreateObserver(viewController);
             this.childObserver.ViewControllerChanged += ChildObserverViewControllerChanged;
             // A plain root controller never raises its own change, so the new root is reported here.
@@ -58,7 +63,7 @@ namespace Xamarin.InsightsCore
 
 		public void Dispose()
 		{
-			
+			this.observer.Dispose();
 		}
 
 		protected virtual void OnViewChanged(UIViewController view)

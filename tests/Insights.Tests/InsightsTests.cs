@@ -40,10 +40,11 @@ namespace Insights.Tests
 					handle.Stop();
 				}
 				Xamarin.Insights.Report(new InvalidOperationException("facade boom"), "customer", "Acme");
+				Xamarin.Insights.Report(new Exception("no extra value"), "customer", null);
 
 				string Of(string endpoint) => string.Join("\n", Collected().Where(i => (string)i["endpoint"] == endpoint).Select(i => i["data"].ToJsonString()));
 				WaitFor(() => Of("identity").Contains("ana-facade") && Of("track").Contains("\"TrackId\":\"Timed facade\"")
-					&& Of("track").Contains("Second screen") && Of("crash").Contains("facade boom") && Of("device").Contains("Model"));
+					&& Of("track").Contains("Second screen") && Of("crash").Contains("facade boom") && Of("crash").Contains("no extra value") && Of("device").Contains("Model"));
 				Assert.DoesNotContain("before Initialize", Of("crash"));
 				Assert.Contains("\"customer\":\"Acme\"", Of("crash"));
 				var timed = Collected().First(i => (string)i["data"]["TrackId"] == "Timed facade");
