@@ -123,7 +123,7 @@ namespace DRARITIA
         {
             // Each download awaits the previous one, so a failure stops the remaining ones.
             // ContinueWith runs whether the chain completed or faulted, so the overlay is hidden
-            // either way.
+            // either way, on the main thread.
             Task.Run(async () => {
                 await Utils.GetCanales();
                 await Utils.GetEstados();
@@ -137,7 +137,7 @@ namespace DRARITIA
                 await Utils.GetCiudad();
                 await Utils.GetModelos();
             }).ContinueWith((r) => {
-                LoginResponse.LoadingOverlay.Hide();
+                InvokeOnMainThread(() => LoginResponse.LoadingOverlay.Hide());
             });
         }
 
