@@ -47,15 +47,15 @@ namespace DRARITIA
             info = new LaborVentaNewProyecto();
 
 			dataSource = new TKDataFormEntityDataSourceHelper(DataFormView, info);
-			dataSource.EditorClass(typeof(TKDataFormPickerEditor), "ProyectoId");
+			dataSource.EditorClass(typeof(TKDataFormPickerEditor), "Proyecto");
 			validationDelegate = new ValidationDataFormDelegate();
             // The delegate must be attached before BuildLayout so UpdateEditor runs while the
             // editors are created.
             DataFormView.Delegate = validationDelegate;
 
-			// Property names must match the C# members of LaborVentaNewProyecto; both go in group
-			// 0.
-			dataSource.AddDataSourceProperty(0, "ProyectoId");
+			// Property names must match the exported names of LaborVentaNewProyecto; both go in
+			// group 0.
+			dataSource.AddDataSourceProperty(0, "Proyecto");
 			dataSource.AddDataSourceProperty(0, "Metros");
 			dataSource.BuildLayout();
 
@@ -85,7 +85,7 @@ namespace DRARITIA
 
 			public override void UpdateEditor(TKDataForm dataForm, TKDataFormEditor editor, TKEntityProperty property)
             {
-				if (property.Name == "ProyectoId") {
+				if (property.Name == "Proyecto") {
 					var numberEditor = (TKDataFormPickerEditor)editor;
 					// Reaches the array through the form's controller because this nested delegate
 					// holds no reference to it.

@@ -22,8 +22,8 @@ namespace DRARITIA
 	public class LaborVentaNewProyecto : NSObject
 	{
     		/// <summary>
-    		/// The exported name differs from the C# property name; the form is configured with the
-    		/// C# name.
+    		/// The exported name differs from the C# property name; the form binds and is configured
+    		/// with the exported name.
     		/// </summary>
     		[Export("Proyecto")]
     		public int ProyectoId { get; set; }
