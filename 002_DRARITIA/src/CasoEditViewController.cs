@@ -68,31 +68,31 @@ namespace DRARITIA
 			EditButtonItem.Clicked += Edit;
 			NavigationItem.RightBarButtonItem = EditButtonItem;
 
-			dataSource.EditorClass(typeof(TKDataFormSegmentedEditor), "StatusAtencion");
-			dataSource.EditorClass(typeof(TKDataFormDisclosureEditor), "Desc");
-			dataSource.EditorClass(typeof(TKDataFormDisclosureEditor), "Resolution");
+			dataSource.EditorClass(typeof(TKDataFormSegmentedEditor), "StatusDeAtención");
+			dataSource.EditorClass(typeof(TKDataFormDisclosureEditor), "Descripción");
+			dataSource.EditorClass(typeof(TKDataFormDisclosureEditor), "Resolución");
 
-			dataSource.AddDataSourceProperty(0, "CaseNum");
-			dataSource.AddDataSourceProperty(0, "CustomerName");
+			dataSource.AddDataSourceProperty(0, "Caso");
+			dataSource.AddDataSourceProperty(0, "Cliente");
 
-			dataSource.AddDataSourceProperty(1, "CustNum");
+			dataSource.AddDataSourceProperty(1, "ClienteId");
 			dataSource.AddDataSourceProperty(1, "Giro");
-			dataSource.AddDataSourceProperty(1, "Desc");
-			dataSource.AddDataSourceProperty(1, "Resolution");
-			dataSource.AddDataSourceProperty(1, "PartNum");
+			dataSource.AddDataSourceProperty(1, "Descripción");
+			dataSource.AddDataSourceProperty(1, "Resolución");
+			dataSource.AddDataSourceProperty(1, "Parte");
 			dataSource.AddDataSourceProperty(1, "Categoria");
-			dataSource.AddDataSourceProperty(1, "Quantity");
-			dataSource.AddDataSourceProperty(1, "UOM");
-			dataSource.AddDataSourceProperty(1, "PotencialVenta");
+			dataSource.AddDataSourceProperty(1, "Cantidad");
+			dataSource.AddDataSourceProperty(1, "Medida");
+			dataSource.AddDataSourceProperty(1, "PotencialDeVenta");
 
 			// Only users with TipoUsuario 2 get the status editor; for others info.StatusAtencion
 			// stays 0, so saving writes the first listed status.
 			if(CurrentUser.TipoUsuario == 2)
 			{
-				dataSource.AddDataSourceProperty(2, "StatusAtencion");
+				dataSource.AddDataSourceProperty(2, "StatusDeAtención");
 			}
 
-			dataSource.AddDataSourceProperty(2, "CreatedDate");
+			dataSource.AddDataSourceProperty(2, "FechaDeCreación");
 			
 
 			dataSource.BuildLayout();
@@ -302,20 +302,20 @@ namespace DRARITIA
 
 			public override void UpdateEditor(TKDataForm dataForm, TKDataFormEditor editor, TKEntityProperty property)
 			{
-				if(property.Name == "StatusAtencion")
+				if(property.Name == "StatusDeAtención")
 				{
 		            var segmentedEditor = (TKDataFormSegmentedEditor)editor;
 		            // The segment order follows statusAtencions, so the selected index maps
 		            // straight into that list when saving.
 		            segmentedEditor.Source = ((CasoEditViewController)dataForm.Controller).statusAtencions.Select(obj => obj.Descr).ToArray();
 		        }
-				else if(property.Name == "Desc")
+				else if(property.Name == "Descripción")
 				{
 					var disclosureEditor = (TKDataFormDisclosureEditor)editor;
 					// A handler is added each time the editor is updated; nothing here removes it.
 					disclosureEditor.ViewTouchUpInside += ViewDescripcion;
 				}
-				else if(property.Name == "Resolution")
+				else if(property.Name == "Resolución")
 				{
 					var disclosureEditor = (TKDataFormDisclosureEditor)editor;
 					disclosureEditor.ViewTouchUpInside += ViewResolucion;
