@@ -191,13 +191,16 @@ namespace DRARITIA
 							// Only a "Visita" contact shows the product catalog, placed at index 3
 							// right after the general info group.
 							owner.EntityForm.InsertGroup(3, owner.GetProductCatalogGroup());
+							owner.catalogoProductos = true;
 							owner.EntityForm.Update();
 						} else {
 							owner.EntityForm.RemoveGroupAtIndex(2);
 							owner.EntityForm.InsertGroup(2, owner.GetGeneralInfoGroup());
-							// Any non-"Visita" choice drops the group at index 3, which is the
-							// product catalog when a "Visita" came before.
-							owner.EntityForm.RemoveGroupAtIndex(3);
+							// A non-"Visita" choice drops the product catalog at index 3 when a
+							// "Visita" came before.
+							if(owner.catalogoProductos)
+								owner.EntityForm.RemoveGroupAtIndex(3);
+							owner.catalogoProductos = false;
 							owner.EntityForm.Update();
 						}
 					};
@@ -217,8 +220,9 @@ namespace DRARITIA
 					// Asignar el evento Delegate.SelectionChanged
 					(editor as TKDataFormSegmentedEditor).SelectedSegmentChanged += delegate(object sender, EventArgs e) {
 						uint selectedIndex = (editor as TKDataFormSegmentedEditor).SelectedSegmentIndex;
-						// Project groups always sit at index 4, so they expect groups 0 to 3 to be
-						// present when a prospect type is picked.
+						// Project groups sit right after the product catalog (index 4), or after
+						// the general info group (index 3) when no catalog is shown.
+						uint proyectoIndex = owner.catalogoProductos ? 4u : 3u;
 						if(owner.tipoProspecto[selectedIndex].CompareTo("Proyecto") == 0) {
 							ProyectoType proys = new ProyectoType();
 
@@ -234,17 +238,17 @@ namespace DRARITIA
 								)).
 								ToList().Count;
 
-							// Whatever group sits at index 4 is replaced, so switching between
+							// Whatever group sits at that index is replaced, so switching between
 							// prospect types never stacks two project groups.
-							owner.EntityForm.RemoveGroupAtIndex(4);
+							owner.EntityForm.RemoveGroupAtIndex(proyectoIndex);
 							// With no such project on record, the form asks for new project data
 							// and turns validation on; otherwise it offers the pedido variant and
 							// leaves ShouldValidate as it was.
 							if(proyecto == 0) {
-								owner.EntityForm.InsertGroup(4, GetProyectoInfo(owner));
+								owner.EntityForm.InsertGroup(proyectoIndex, GetProyectoInfo(owner));
 								owner.EntityForm.ShouldValidate = true;
 							} else {
-								owner.EntityForm.InsertGroup(4, GetProyectoInfoPedido(owner));
+								owner.EntityForm.InsertGroup(proyectoIndex, GetProyectoInfoPedido(owner));
 							}
 							owner.EntityForm.Update();
 						} else if(owner.tipoProspecto[selectedIndex].CompareTo("Cotizado") == 0) {
@@ -261,18 +265,18 @@ namespace DRARITIA
 								)).
 								ToList().Count;
 							
-							owner.EntityForm.RemoveGroupAtIndex(4);
+							owner.EntityForm.RemoveGroupAtIndex(proyectoIndex);
 							if(proyecto == 0) {
-								owner.EntityForm.InsertGroup(4, GetProyectoInfoCotizado(owner));
+								owner.EntityForm.InsertGroup(proyectoIndex, GetProyectoInfoCotizado(owner));
 								owner.EntityForm.ShouldValidate = true;
 							} else {
-								owner.EntityForm.InsertGroup(4, GetProyectoInfoCotizadoPedido(owner));
+								owner.EntityForm.InsertGroup(proyectoIndex, GetProyectoInfoCotizadoPedido(owner));
 							}
 							owner.EntityForm.Update();
 						} else {
 							// Other prospect types have no project group, and validation is turned
 							// off for them.
-							owner.EntityForm.RemoveGroupAtIndex(4);
+							owner.EntityForm.RemoveGroupAtIndex(proyectoIndex);
 							owner.EntityForm.ShouldValidate = false;
 							owner.EntityForm.Update();
 						}
@@ -367,6 +371,8 @@ namespace DRARITIA
 		public DBCliente cliente;
 		public LaborVentaProyectoViewController modalPedido;
 		public LaborVentaProyectoViewController modalCotizado;
+		// True while the product catalog group (a "Visita" contact) is in the form.
+		bool catalogoProductos;
 
 		CLLocationManager locMan;
 
@@ -458,8 +464,8 @@ namespace DRARITIA
 			this.EntityForm.SetDelegate (this.validationDelegate, true);
 
 			// The index layout is 0 empty, 1 options, 2 general info, 3 product catalog for
-			// Visita, 4 project. The handlers in ValidationDataFormDelegate depend on these
-			// positions.
+			// Visita, 4 project (3 without the catalog). The handlers in
+			// ValidationDataFormDelegate depend on these positions.
 			this.EntityForm.InsertGroup (0, this.GetEmptyGroup ());
 			this.EntityForm.InsertGroup (1, this.GetOptionsGroup ());
 			this.EntityForm.InsertGroup (2, this.GetGeneralInfoGroup ());

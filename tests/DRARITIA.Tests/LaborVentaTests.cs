@@ -51,6 +51,11 @@ public class LaborVentaTests
 		Assert.Equal(new[] { "", "Opciones", "Información general", "Catálogo de productos" }, Headers());
 		app.Do("field FormaContacto Correo");
 		Assert.Equal(new[] { "", "Opciones", "Información general" }, Headers());
+		// Without the catalog the one project group follows the general info, and stays when the contact changes.
+		app.Do("field TipoProspecto Proyecto", "field TipoProspecto Cotizado");
+		Assert.Equal(new[] { "", "Opciones", "Información general", "Cotizado" }, Headers());
+		app.Do("field FormaContacto Videollamada");
+		Assert.Equal(new[] { "", "Opciones", "Información general", "Cotizado" }, Headers());
 	}
 
 	[Theory]
