@@ -59,13 +59,14 @@ namespace DRARITIA
                 Login login = new Login { usuario = txtUsuario.Text, password = txtPassword.Text, clientType=2 };
 
                 using (var httpClient = new HttpClient())
+                try
                 {
                     var json = JsonConvert.SerializeObject(login);
 
                     var stringContent = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
 
                     // A non-success status shows the credentials alert below; a network failure
-                    // throws from this await instead.
+                    // throws from this await instead, and shows the connection alert.
                     var response = await httpClient.PostAsync(Utils.URL_BASE + "/api/usuarios/login", stringContent);
 
                     if (response.IsSuccessStatusCode)
@@ -101,6 +102,14 @@ namespace DRARITIA
                         errorAlertController.AddAction(UIAlertAction.Create("Ok", UIAlertActionStyle.Default, null));
                         PresentViewController(errorAlertController, true, null);
                     }
+                }
+                catch (Exception)
+                {
+                    // The service could not be reached, or a follow-up call failed.
+                    LoginResponse.LoadingOverlay?.Hide();
+                    UIAlertController errorAlertController = UIAlertController.Create("Advertencia", "No se pudo conectar con el servidor.", UIAlertControllerStyle.Alert);
+                    errorAlertController.AddAction(UIAlertAction.Create("Ok", UIAlertActionStyle.Default, null));
+                    PresentViewController(errorAlertController, true, null);
                 }
                 
             }

@@ -22,12 +22,15 @@ public class ShellTests
 	[Theory]
 	[InlineData("", "", "Ingrese un usuario y una contraseña.")]
 	[InlineData("ana", "mala", "Verifique su usuario y contraseña.")]
-	public void SignIn_Refused_ShowsAlertAndStays(string user, string password, string alert)
+	[InlineData("ana", "ana123", "No se pudo conectar con el servidor.", "http://127.0.0.1:1")]
+	public void SignIn_Refused_ShowsAlertAndStays(string user, string password, string alert, string url = null)
 	{
 		app.Restart();
 		if (user != "")
 			app.Do("type txtUsuario " + user, "type txtPassword " + password);
-		app.Do("tap btnEntrar");
+		Utils.URL_BASE = url ?? app.Url;
+		try { app.Do("tap btnEntrar"); }
+		finally { Utils.URL_BASE = app.Url; }
 		var screen = app.Until("alert:");
 		Assert.Contains(alert, screen);
 		Assert.DoesNotContain("HomeViewController", screen);
