@@ -725,8 +725,8 @@ namespace DRARITIA
 				var model = new GraficaMensualViewModel();
 				model = JsonConvert.DeserializeObject<GraficaMensualViewModel>(content);
 				float venta = 0;
-				// yearCliente is reset to year here and then lowered by one below. After this
-				// method runs it holds year - 1, so year N ends as N-1 until a filter resets it.
+				// yearCliente is reset to year here; the previous year is kept apart below, so the
+				// subtitles keep showing the selected year.
 				yearCliente = year;
 				venta = model.VentasActual;
 
@@ -748,12 +748,12 @@ namespace DRARITIA
 				content = sr.ReadToEnd();
 				model = new GraficaMensualViewModel();
 				model = JsonConvert.DeserializeObject<GraficaMensualViewModel>(content);
-				yearCliente = (Convert.ToInt32(yearCliente) - 1).ToString();
+				var yearAnterior = (Convert.ToInt32(yearCliente) - 1).ToString();
 				venta = model.VentasActual;
                 if (venta > 0)
                 {
 					clienteValues.Add((int)venta);
-					clienteNames.Add("Ventas " + yearCliente);
+					clienteNames.Add("Ventas " + yearAnterior);
                     quitaActivate = 0;
                 }
                 if (quitaActivate == 1)
