@@ -58,6 +58,8 @@ namespace DRARITIA
 			// NUEVO is excluded, so it can never be chosen; the index saved later refers to this
 			// filtered list in query order.
 			statusAtencions = GlobalSettings.DBConnection.Query<DBStatusAtencion>("SELECT * FROM TBLStatusAtencion WHERE Descr <> 'NUEVO'");
+			// The editor starts on the case's own status; -1 when that status is not listed.
+			info.StatusAtencion = statusAtencions.FindIndex(s => s.Id.ToString() == data.StatusAtencion);
 
 			dataSource = new TKDataFormEntityDataSourceHelper(DataFormView, info);
 			validationDelegate = new ValidationDataFormDelegate(this);
@@ -86,7 +88,7 @@ namespace DRARITIA
 			dataSource.AddDataSourceProperty(1, "PotencialDeVenta");
 
 			// Only users with TipoUsuario 2 get the status editor; for others info.StatusAtencion
-			// stays 0, so saving writes the first listed status.
+			// keeps the case's status, so saving leaves it as stored.
 			if(CurrentUser.TipoUsuario == 2)
 			{
 				dataSource.AddDataSourceProperty(2, "StatusDeAtención");
@@ -224,7 +226,7 @@ namespace DRARITIA
                 InvoiceNum = data.InvoiceNum,
                 OrderNum = data.OrderNum,
                 PartDescription = data.PartDescription,
-                StatusAtencion = statusAtencions[info.StatusAtencion].Id.ToString(),
+                StatusAtencion = info.StatusAtencion < 0 ? data.StatusAtencion : statusAtencions[info.StatusAtencion].Id.ToString(),
                 CaseStatus = data.CaseStatus,
                 Categoria = data.Categoria,
                 MobileLastUpdate = DateTime.Today,

@@ -49,7 +49,10 @@ public class CasosTests
 		Assert.Contains("Cliente: " + caso.CustomerName, screen);
 		Assert.Contains("FechaDeCreación: " + caso.CreatedDate.ToString("dd-MMM-yyyy"), screen);
 		Assert.Contains("[Edit]", screen);
-		var choices = App.DatabaseConnection.Table<DBStatusAtencion>().ToList().Where(s => s.Descr != "NUEVO").Select((s, i) => i == 0 ? "<" + s.Descr + ">" : s.Descr);
+		// The editor starts on the case's status (on the first one when its status is not listed).
+		var listed = App.DatabaseConnection.Table<DBStatusAtencion>().ToList().Where(s => s.Descr != "NUEVO").ToList();
+		var current = Math.Max(0, listed.FindIndex(s => s.Id.ToString() == caso.StatusAtencion));
+		var choices = listed.Select((s, i) => i == current ? "<" + s.Descr + ">" : s.Descr);
 		Assert.Equal(statusEditor, screen.Contains("StatusDeAtención: " + string.Join(" | ", choices)));
 		Assert.Equal(statusEditor, screen.Contains("StatusDeAtención"));
 
@@ -80,6 +83,20 @@ public class CasosTests
 		await new DataSync().SyncAll();
 		var server = JArray.Parse(await app.Get("/api/casos?from=0&count=100", "ana", "ana123")).Single(c => (int)c["CaseNum"] == caso.CaseNum);
 		Assert.Equal(chosen.Id.ToString(), (string)server["StatusAtencion"]);
+	}
+
+	[Theory]
+	[InlineData("ana", "ana123")]
+	[InlineData("luis", "luis123")]
+	public void Edit_WithoutChoosingAStatus_KeepsTheStoredOne(string user, string password)
+	{
+		app.SignIn(user, password);
+		app.Do("tap btnCasos");
+		var first = App.DatabaseConnection.Query<DBStatusAtencion>("SELECT * FROM TBLStatusAtencion WHERE Descr <> 'NUEVO'")[0].Id.ToString();
+		var casos = Stored();
+		var caso = casos.First(c => c.CaseStatus == "Abierto" && c.StatusAtencion != first);
+		Assert.Contains("CasosListViewController", app.Do("row " + casos.IndexOf(caso), "edit"));
+		Assert.Equal(caso.StatusAtencion, Stored().Single(c => c.CasoLocalId == caso.CasoLocalId).StatusAtencion);
 	}
 
 	[Theory]
