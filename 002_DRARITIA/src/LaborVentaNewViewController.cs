@@ -207,8 +207,8 @@ namespace DRARITIA
 				} else if (property.Name == "Telefono") {
 					editor.Tapped += delegate(object sender, EventArgs e) {
 						// The Telefono property must be shown with a CallEditor, otherwise the
-						// cast gives null and the Value access throws.
-						var telefono = (editor as CallEditor).Value.ToString();
+						// cast gives null and the Value access throws. An empty field has no value.
+						var telefono = (editor as CallEditor).Value?.ToString();
 
 						// An empty number opens nothing, so a tap on a blank field places no call.
 						if (telefono != null && telefono.Length > 0) {
