@@ -698,7 +698,7 @@ namespace DRARITIA
         }
 
         /// <summary>
-        /// Customer figures come from two blocking GET requests made on the calling thread: the
+        /// Customer figures come from two GET requests, awaited so the UI thread is not held: the
         /// selected year and month, then month 12 of the previous year.
         /// </summary>
         private async void LoadClienteData(bool reload)
@@ -720,8 +720,8 @@ namespace DRARITIA
 				var httpRequest = (HttpWebRequest)WebRequest.Create(url);
 				httpRequest.Method = "GET";
 				httpRequest.ContentType = "application/json";
-				var sr = new StreamReader(httpRequest.GetResponse().GetResponseStream());
-				var content = sr.ReadToEnd();
+				var sr = new StreamReader((await httpRequest.GetResponseAsync()).GetResponseStream());
+				var content = await sr.ReadToEndAsync();
 				var model = new GraficaMensualViewModel();
 				model = JsonConvert.DeserializeObject<GraficaMensualViewModel>(content);
 				float venta = 0;
@@ -744,8 +744,8 @@ namespace DRARITIA
 				httpRequest = (HttpWebRequest)WebRequest.Create(url);
 				httpRequest.Method = "GET";
 				httpRequest.ContentType = "application/json";
-				sr = new StreamReader(httpRequest.GetResponse().GetResponseStream());
-				content = sr.ReadToEnd();
+				sr = new StreamReader((await httpRequest.GetResponseAsync()).GetResponseStream());
+				content = await sr.ReadToEndAsync();
 				model = new GraficaMensualViewModel();
 				model = JsonConvert.DeserializeObject<GraficaMensualViewModel>(content);
 				var yearAnterior = (Convert.ToInt32(yearCliente) - 1).ToString();

@@ -1,4 +1,6 @@
 // Sales (Ventas): the four tabs with TOTAL, colours and charts, drill-down, filters, the client figures.
+using System.Net;
+using System.Net.Sockets;
 using Newtonsoft.Json.Linq;
 using UIKit;
 using Xunit;
@@ -102,5 +104,27 @@ public class VentasTests
 		Assert.Contains("ANUAL POR CLIENTE", screen);
 		Assert.Contains("  Ventas: " + (int)(float)actual["VentasActual"], screen);
 		Assert.Contains("  Ventas " + (Hoy.Year - 1) + ": " + (int)(float)anterior["VentasActual"], screen);
+	}
+
+	[Fact]
+	public void ClienteTab_KeepsTheScreenAnsweringWhileTheServiceIsSlow()
+	{
+		OpenVentas(0);
+		var slow = new TcpListener(IPAddress.Loopback, 0);
+		slow.Start();
+		Utils.URL_BASE = "http://" + slow.LocalEndpoint;
+		var tab = Task.Run(() => app.Do("tab 3"));
+		try
+		{
+			// The figures are asked for and no answer comes yet: the screen still takes work.
+			using var held = slow.AcceptTcpClient();
+			Assert.True(Task.Run(() => UIApplication.Run(() => { })).Wait(2000));
+		}
+		finally
+		{
+			Utils.URL_BASE = app.Url;
+			slow.Stop();
+		}
+		tab.Wait();
 	}
 }
