@@ -558,11 +558,11 @@ namespace DRARITIA
                 List<string> mercadoNames = new List<string>();
                 int quitaActivate = 1;
                 // Only entries with Venta > 0 become slices, so zero and negative sales are left
-                // out. The TOTAL row, when present, is added as a slice too. If no entry is
-                // positive, the charts are cleared.
+                // out, and so is the TOTAL row (it has no id). If no entry is positive, the
+                // charts are cleared.
                 for (int i = 0; i < ventasMercados.Count; i++)
                 {
-                    if (ventasMercados[i].Venta > 0)
+                    if (ventasMercados[i].Venta > 0 && ventasMercados[i].MercadoId != null)
                     {
                         mercadoValues.Add(ventasMercados[i].Venta);
                         mercadoNames.Add(ventasMercados[i].Nombre);
@@ -612,7 +612,7 @@ namespace DRARITIA
                 int quitaActivate = 1;
                 for (int i = 0; i < ventasRegiones.Count; i++)
                 {
-                    if (ventasRegiones[i].Venta > 0)
+                    if (ventasRegiones[i].Venta > 0 && ventasRegiones[i].RegionId != null)
                     {
                         regionValues.Add(ventasRegiones[i].Venta);
                         regionNames.Add(ventasRegiones[i].Nombre);
@@ -662,7 +662,7 @@ namespace DRARITIA
                 int quitaActivate = 1;
                 for (int i = 0; i < ventasVendedores.Count; i++)
                 {
-                    if (ventasVendedores[i].Venta > 0)
+                    if (ventasVendedores[i].Venta > 0 && ventasVendedores[i].VendedorId != null)
                     {
                         vendedorValues.Add(ventasVendedores[i].Venta);
                         vendedorNames.Add(ventasVendedores[i].Nombre);

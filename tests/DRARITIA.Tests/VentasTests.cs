@@ -45,6 +45,7 @@ public class VentasTests
 			Assert.Contains("  " + m["MercadoName"] + ": " + (int)(decimal)m["TotalVenta"], screen);
 		}
 		Assert.DoesNotContain("row " + (mercados.Count + 1) + ":", screen);
+		Assert.DoesNotContain("  TOTAL: ", screen);
 	}
 
 	[Fact]
@@ -61,6 +62,7 @@ public class VentasTests
 		foreach (var r in regiones)
 			Assert.Contains(Row(r["RegionName"], (decimal)r["TotalMeta"], (decimal)r["TotalVenta"]), screen);
 		Assert.DoesNotContain("Otra", screen);
+		Assert.DoesNotContain("  TOTAL: ", screen);
 		// Back on the market tab the chosen market is its filter: selected, and no TOTAL row.
 		screen = app.Do("tab 0", "tap Filtros", "tap Aplicar", "wait 1");
 		Assert.Contains("*row 0: " + mercado["MercadoName"], screen);
