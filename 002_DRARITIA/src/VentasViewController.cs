@@ -491,9 +491,12 @@ namespace DRARITIA
             var praccion = ActionServicio.GetInstance();
             DBVentasAnualesVendedor ventaVendedor;
 
-            // Vendors are filtered by market as well, not by region. The region filter chosen
-            // before this tab does not affect this fetch.
-            if (String.IsNullOrWhiteSpace(mercadoIdFilter))
+            // Vendors are filtered by the region chosen on the previous tab, else by market.
+            if (!String.IsNullOrWhiteSpace(regionIdFilter))
+            {
+                ventasVendedores = praccion.getVentasAnualesVendedor(year, 0, month).Where(v => v.RegionId == regionIdFilter).ToList();
+            }
+            else if (String.IsNullOrWhiteSpace(mercadoIdFilter))
             {
                 ventasVendedores = praccion.getVentasAnualesVendedor(year, 0, month);
             }

@@ -49,7 +49,7 @@ public class VentasTests
 	}
 
 	[Fact]
-	public async Task AccessoryOnAMarket_ShowsOnlyThatMarketsRegions()
+	public async Task AccessoryOnAMarket_ShowsOnlyThatMarketsRegions_OnARegionItsPromoters()
 	{
 		// A region of another market in the store must stay out of the drill-down.
 		OpenVentas(0, () => GlobalSettings.DBConnection.Insert(new DBVentasAnualesRegion { MercadoId = "99", RegionId = "99", RegionName = "Otra", Year = Hoy.Year, Month = Hoy.Month, TotalVenta = 5 }));
@@ -63,6 +63,11 @@ public class VentasTests
 			Assert.Contains(Row(r["RegionName"], (decimal)r["TotalMeta"], (decimal)r["TotalVenta"]), screen);
 		Assert.DoesNotContain("Otra", screen);
 		Assert.DoesNotContain("  TOTAL: ", screen);
+		var vendedores = await Server($"/GetVentasAnualesVendedor/{regiones[0]["RegionId"]}/{Hoy.Year}/{Hoy.Month}");
+		screen = app.Do("accessory 1", "wait 1");
+		Assert.Contains("ANUAL POR PROMOTOR", screen);
+		Assert.Contains("row 0: " + Total(vendedores), screen);
+		Assert.DoesNotContain("row " + (vendedores.Count + 1) + ":", screen);
 		// Back on the market tab the chosen market is its filter: selected, and no TOTAL row.
 		screen = app.Do("tab 0", "tap Filtros", "tap Aplicar", "wait 1");
 		Assert.Contains("*row 0: " + mercado["MercadoName"], screen);
