@@ -179,14 +179,15 @@ namespace DRARITIA
             // The query is enumerated while rows are deleted from the same table, unlike
             // ClearCarteraSnapshot, which copies to a list first.
             foreach (var d in toDelete) {
-                // Only one attached file is removed per row: the Telerik6ClientName file when set,
-                // otherwise the response file.
+                // Both attached files are removed: the response file, and the Telerik6ClientName
+                // file when set.
                 if (d.Telerik6ClientName == null) {
                     DBFileHelper.DeleteFile (d.ResponseFileName);
                 } else {
                     DBFileHelper.DeleteFile (d.Telerik6ClientName);
+                    DBFileHelper.DeleteFile (d.ResponseFileName);
                 }
-                // The row goes only after its file is removed, so a throwing DeleteFile leaves the
+                // The row goes only after its files are removed, so a throwing DeleteFile leaves the
                 // row in place for the next cleanup.
                 database.Delete<DBLaborVenta> (d.Id);
             }
