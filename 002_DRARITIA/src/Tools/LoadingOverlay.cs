@@ -16,7 +16,7 @@ namespace DRARITIA.Tools
     {
         #region Computed Properties
         /// <summary>
-        /// Hold the spinner and label made last. Show overwrites them with new ones, and Hide fades
+        /// Hold the spinner and label made last. Show replaces them with new ones, and Hide fades
         /// only the label stored here, along with the whole view.
         /// </summary>
         UIActivityIndicatorView activitySpinner;
@@ -106,12 +106,13 @@ namespace DRARITIA.Tools
 
         #region Custom Methods
         /// <summary>
-        /// Each call adds a new spinner and label on top of any added before. The alpha argument is
-        /// assigned first and then overridden by the fade, which always starts at 0 and ends at
-        /// 0.80.
+        /// Each call replaces the spinner and label added before. The alpha argument is assigned
+        /// first and then overridden by the fade, which always starts at 0 and ends at 0.80.
         /// </summary>
         public void Show(CGRect frame, string loadingMessage,nfloat alpha)
         {
+            activitySpinner?.RemoveFromSuperview();
+            loadingLabel?.RemoveFromSuperview();
             //time to create and configure the overlay
             // configurable bits
             BackgroundColor = UIColor.Black;
