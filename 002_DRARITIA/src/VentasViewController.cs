@@ -777,6 +777,8 @@ namespace DRARITIA
             {
 				Insights.Report(e);
                 System.Diagnostics.Debug.WriteLine(e);
+                // No stale figures stay on the charts when the service fails.
+                ClearCharts();
             }
             finally
             {
