@@ -44,7 +44,7 @@ namespace DRARITIA
 				((CarteraRegionTableSource)tableMain.Source).CurrentIndex = index;
 
 			tableMain.ReloadData();
-			tableMain.SelectRow(NSIndexPath.FromRowSection(0, 0), false, UITableViewScrollPosition.Top);
+			tableMain.SelectRow(NSIndexPath.FromRowSection(index, 0), false, UITableViewScrollPosition.Top);
 		}
 
 		void SetupButtons()
