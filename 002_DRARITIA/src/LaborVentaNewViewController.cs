@@ -345,8 +345,9 @@ namespace DRARITIA
 					Frame.Width - 25 - 8,
 					Frame.Height);
 
-				// A new button is created and added on every layout pass, and the ActionButton
-				// property holds only the newest one.
+				// A new button is created and added on every layout pass, replacing the one
+				// the ActionButton property held.
+				this.ActionButton?.RemoveFromSuperview ();
 				this.ActionButton = new UIButton (UIButtonType.Custom);
 				var buttonImage = UIImage.FromBundle ("Images/llamar.png");
 				this.ActionButton.SetImage (buttonImage, UIControlState.Normal);
