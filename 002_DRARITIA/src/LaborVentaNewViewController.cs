@@ -489,11 +489,16 @@ namespace DRARITIA
 			Insights.Track("Screen", new Dictionary<string, string> {
 				{ "Name", "SalesLaborNew" }
 			});
+
+			// Location updates stopped when the screen went away start again once authorized.
+			if (CLLocationManager.Status == CLAuthorizationStatus.Authorized)
+				locMan.StartUpdatingLocation ();
 		}
 
 		public override void ViewDidDisappear (bool animated)
 		{
 			base.ViewDidDisappear (animated);
+			locMan.StopUpdatingLocation ();
 		}
 
 		/// <summary>
