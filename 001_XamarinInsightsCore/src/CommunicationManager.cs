@@ -1,4 +1,4 @@
-using InsightsCore.Xamarin.InsightsCore.Json;
+using Xamarin.InsightsCore.Json;
 using System;
 using System.Threading.Tasks;
 using Xamarin.InsightsCore.Messaging;
@@ -6,7 +6,6 @@ using Xamarin.InsightsCore.States;
 using System.Net.Http;
 using ObjCRuntime;
 using System.Threading;
-using InsightsCore.JsonFx.Json;
 namespace Xamarin.InsightsCore
 {
 	class CommunicationManager : IDisposable

@@ -1,13 +1,12 @@
 using System;
 using System.Text;
-using InsightsCore.Xamarin.InsightsCore.Json;
+using Xamarin.InsightsCore.Json;
 using Xamarin.InsightsCore.States;
 using Xamarin.InsightsCore.Messaging;
 using System.Net.Http;
 using ObjCRuntime;
 using Xamarin.InsightsCore.Enums;
 using System.Text.RegularExpressions;
-using InsightsCore.JsonFx.Json;
 
 namespace Xamarin.InsightsCore
 {

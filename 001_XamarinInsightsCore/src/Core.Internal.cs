@@ -7,10 +7,10 @@ using System.Threading;
 using Xamarin.InsightsCore.States;
 using Xamarin.InsightsCore.Enums;
 using Foundation;
-using CrashReporterKit;
+using PLCrashReporter;
 using Security;
 using UIKit;
-using InsightsCore.JsonFx.Json;
+using Xamarin.InsightsCore.Json;
 
 namespace Xamarin.InsightsCore
 {

@@ -471,6 +471,3 @@ namespace Xamarin.InsightsCore.States
 namespace Xamarin.InsightsCore.Messaging { }
 namespace Xamarin.InsightsCore.Enums { }
 namespace Xamarin.InsightsCore.Jwt { }
-namespace CrashReporterKit { }
-namespace InsightsCore.JsonFx.Json { }
-namespace InsightsCore.Xamarin.InsightsCore.Json { }
