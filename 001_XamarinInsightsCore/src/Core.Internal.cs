@@ -137,22 +137,22 @@ namespace Xamarin.InsightsCore
 			// Waits up to 10 seconds for a pending crash report notice; only a signal in time runs
 			// the crash analysis step.
 			if (blockOnStartupCrashes) {
-				using var cde = new ManualResetEvent(false);
+				using var pendingReportNoticed = new ManualResetEvent(false);
 
-				Insights.HasPendingCrashReportEventHandler hpcre = null;
-				hpcre = delegate {
-					Insights.HasPendingCrashReport -= hpcre;
-					cde.Set();
+				Insights.HasPendingCrashReportEventHandler onPendingReport = null;
+				onPendingReport = delegate {
+					Insights.HasPendingCrashReport -= onPendingReport;
+					pendingReportNoticed.Set();
 				};
 
-				Insights.HasPendingCrashReport += hpcre;
+				Insights.HasPendingCrashReport += onPendingReport;
 
-				if (cde.WaitOne(TimeSpan.FromSeconds(10)))
-                    Analysis.OnHandledCrashBlobAndOliveTreeSerialized();
+				if (pendingReportNoticed.WaitOne(TimeSpan.FromSeconds(10)))
+                    Analysis.OnPendingCrashReportHandled();
 
 				// The handler may have removed itself already, so a failure here is ignored.
 				try {
-					Insights.HasPendingCrashReport -= hpcre;
+					Insights.HasPendingCrashReport -= onPendingReport;
 				} catch {
 					// already cleaned up, ignorable
 				}

@@ -171,12 +171,12 @@ namespace Xamarin.InsightsCore
         public static FuzzyNetworkState FuzzyNetworkState {
             get {
                 // No connection
-                if (!AppDelegate.IIReachable.RemoteHostStatus ()) {
+                if (!AppDelegate.Reachability.RemoteHostStatus ()) {
                     return FuzzyNetworkState.Offline;
                 }
 
                 // WiFi connection
-                if (AppDelegate.IIReachable.IsReachableViaWiFiNetwork ()) {
+                if (AppDelegate.Reachability.IsReachableViaWiFiNetwork ()) {
                     return FuzzyNetworkState.WiFi;
                 }
 

@@ -140,7 +140,7 @@ namespace Xamarin.InsightsCore
 			Utilities.CoreLog("Sent " + journal.Count + " items in " + (DateTime.Now - started).TotalMilliseconds + " ms");
 		}
 
-		internal static void OnHandledCrashBlobAndOliveTreeSerialized()
+		internal static void OnPendingCrashReportHandled()
 		{
 			Utilities.CoreLog("Pending crash report handled");
 		}
@@ -335,7 +335,7 @@ namespace Xamarin.InsightsCore
 	/// </summary>
 	static class AppDelegate
 	{
-		internal static readonly Reachability IIReachable = new Reachability();
+		internal static readonly Reachability Reachability = new Reachability();
 	}
 
 	class Reachability

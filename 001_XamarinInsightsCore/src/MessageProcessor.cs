@@ -88,7 +88,7 @@ namespace Xamarin.InsightsCore
             lock (Webapi.instance.JournalManager.TrackJournal)
             {
                 if (table != null)
-                    Utilities.SanatizeTrackData(ref table);
+                    Utilities.SanitizeTrackData(ref table);
 
                 Utilities.CoreLog("Tracking '" + uid + "' with (" + (table != null) + "):");
                 if (table != null)

@@ -26,7 +26,7 @@ namespace Xamarin.InsightsCore
         /// <summary>
         /// This lock serialises only the queuing of work in InvokeOnUIThread, not its execution.
         /// </summary>
-        readonly object lockObk = new object();
+        readonly object lockObj = new object();
 
         readonly BackgroundObserver backgroundObserver = new BackgroundObserver();
 
@@ -311,7 +311,7 @@ namespace Xamarin.InsightsCore
 
         void InvokeOnUIThread (Action action)
         {
-            lock (lockObk) {
+            lock (lockObj) {
                 // BeginInvokeOnMainThread queues the action and returns at once, so the lock is
                 // not held while the action runs.
                 UIKit.UIApplication.SharedApplication.BeginInvokeOnMainThread (action);

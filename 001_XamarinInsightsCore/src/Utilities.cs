@@ -19,7 +19,7 @@ namespace Xamarin.InsightsCore
         /// The first sighting of a guid starts a timer and keeps the key; the second ends it and
         /// removes the key.
         /// </summary>
-        public static void SanatizeTrackData(ref IDictionary<string, string> data)
+        public static void SanitizeTrackData(ref IDictionary<string, string> data)
         {
             // The set of open timers is shared across calls, so access is serialised.
             lock (TimersHashSetLock)
@@ -28,16 +28,16 @@ namespace Xamarin.InsightsCore
 
                 foreach (var key in data.Keys)
                 {
-                    var o = key.Split(new char[] { '$' });
+                    var parts = key.Split(new char[] { '$' });
                     // For "timer_expr$1b4e...$x" the split gives three parts; more than two $
                     // signs leaves the key untouched.
-                    if (o.Length > 1 && o.Length <= 3 && o[0] == "timer_expr")
+                    if (parts.Length > 1 && parts.Length <= 3 && parts[0] == "timer_expr")
                     {
                         CoreLog("Found " + key);
 
                         try
                         {
-                            var id = new Guid(o[1]);
+                            var id = new Guid(parts[1]);
 
                             if (TimersHashSet.Contains(id))
                             {

@@ -12,16 +12,16 @@ namespace Insights.Tests
 	public class RulesTests
 	{
 		[Fact]
-		public void SanatizeTrackData_PairsTimerKeys_AndDropsBadOnes()
+		public void SanitizeTrackData_PairsTimerKeys_AndDropsBadOnes()
 		{
 			var guid = Guid.NewGuid();
 			IDictionary<string, string> data = new Dictionary<string, string> {
 				{ "timer_expr$" + guid, "start" }, { "timer_expr$not-a-guid", "x" }, { "timer_expr$" + guid + "$a$b", "many" }, { "plain", "kept" } };
-			Utilities.SanatizeTrackData(ref data);
+			Utilities.SanitizeTrackData(ref data);
 			Assert.Equal(new[] { "plain", "timer_expr$" + guid, "timer_expr$" + guid + "$a$b" }, data.Keys.OrderBy(k => k));
 
 			IDictionary<string, string> end = new Dictionary<string, string> { { "timer_expr$" + guid + "$stop", "end" } };
-			Utilities.SanatizeTrackData(ref end);
+			Utilities.SanitizeTrackData(ref end);
 			Assert.Empty(end);
 		}
 
