@@ -163,7 +163,7 @@ namespace Xamarin.InsightsCore
 			if (count == 20)
 				return;
 
-			var toSync = messageProcessor.PullData();
+			messageProcessor.PullData();
 			
 			// Checked again under the lock so the worker seen outside the lock is the one used.
 			if (communicationWorker != null)

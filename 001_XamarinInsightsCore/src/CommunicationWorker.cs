@@ -88,11 +88,8 @@ namespace Xamarin.InsightsCore
 					upstreamedData.Clear();
 				}
 
-				// A direct cast throws on a wrong type rather than yielding null, so that null
-				// check only covers a null journal.
-				var castedUpstreamedData = (Journal)upstreamedData;
-			    if (castedUpstreamedData != null)
-					Analysis.OnUpstreamedData(castedUpstreamedData, tick);
+			    if (upstreamedData != null)
+					Analysis.OnUpstreamedData(upstreamedData, tick);
 			
 				MessageBusExtensions.SendMessage<CommunicationResult>(MessageBusEvent.NetworkTestCompleted, new CommunicationResult() {
 					QueuedJournal = upstreamedData

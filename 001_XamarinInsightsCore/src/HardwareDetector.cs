@@ -117,12 +117,10 @@ namespace Xamarin.InsightsCore
         /// </summary>
         public static DeviceResolution Resolution {
             get {
-                var modelRes = new DeviceResolution {
+                return new DeviceResolution {
                     Height = (uint) (UIScreen.MainScreen.Bounds.Height * UIScreen.MainScreen.Scale),
                     Width  = (uint) (UIScreen.MainScreen.Bounds.Width * UIScreen.MainScreen.Scale)
                 };
-
-                return modelRes;
             }
         }
 
@@ -132,11 +130,10 @@ namespace Xamarin.InsightsCore
         /// </summary>
         public static DeviceResolution PhysicalSize {
             get {
-                var modelRes = new DeviceResolution {
+                return new DeviceResolution {
                     Height = (uint) (UIScreen.MainScreen.Bounds.Height),
                     Width  = (uint) (UIScreen.MainScreen.Bounds.Width)
                 };
-                return modelRes;
             }
         }
 
@@ -155,9 +152,7 @@ namespace Xamarin.InsightsCore
         public static long FreeSpace {
             get {
                 // Free space is read for the file system that holds the app bundle.
-                var homeDictionary = NSFileManager.DefaultManager.GetFileSystemAttributes (NSBundle.MainBundle.BundlePath);
-
-                return (long) homeDictionary.FreeSize;
+                return (long) NSFileManager.DefaultManager.GetFileSystemAttributes (NSBundle.MainBundle.BundlePath).FreeSize;
             }
         }
 
@@ -203,15 +198,13 @@ namespace Xamarin.InsightsCore
             get {
                 // Subtracts TotalMemory from the device's physical memory; for example,
                 // 2,000,000,000 minus 300,000,000 gives 1,700,000,000.
-                var usedMemory = (long) NSProcessInfo.ProcessInfo.PhysicalMemory - TotalMemory;
-                return usedMemory;
+                return (long) NSProcessInfo.ProcessInfo.PhysicalMemory - TotalMemory;
             }
         }
 
         public static long TotalMemory {
             get {
-                var totalMemory = MemoryHelper.GetTotalMemoryUsed ();
-                return totalMemory;
+                return MemoryHelper.GetTotalMemoryUsed ();
             }
         }
 
@@ -242,17 +235,13 @@ namespace Xamarin.InsightsCore
             get {
                 try {
                     // Some Apps have this file for integration with Cydia, we check on it first
-                    bool cydiaInstalled = NSFileManager.DefaultManager.FileExists (JailBreakCheck.CydiaApp);
-
-                    if (cydiaInstalled) {
+                    if (NSFileManager.DefaultManager.FileExists (JailBreakCheck.CydiaApp)) {
                         return true;
                     }
 
                     // A lot of Jailbroken Apps have been using openURL, so if it starts working all of a sudden
                     // It's likely intentionally been modified
-                    bool canOpenCydia = UIApplication.SharedApplication.CanOpenUrl (new NSUrl (JailBreakCheck.CydiaDir));
-
-                    return canOpenCydia;
+                    return UIApplication.SharedApplication.CanOpenUrl (new NSUrl (JailBreakCheck.CydiaDir));
                 } catch (Exception ex) {
                     InternalInsights.Platform.EmitInternalException (ex);
                 }

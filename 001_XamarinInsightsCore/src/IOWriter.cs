@@ -106,21 +106,19 @@ namespace Xamarin.InsightsCore
 
         internal static void WriteByteArrayToStream(Stream stream, byte[] content, CompressionType compressionType)
         {
-            Stream baseStream = stream;
-
             // The GZip stream wraps the caller's stream; disposing it also closes the underlying
             // stream, which the caller's using block then disposes again.
-            var _gzipStream = compressionType == CompressionType.GZip ? new GZipStream(baseStream, System.IO.Compression.CompressionMode.Compress) : null;
+            var gzipStream = compressionType == CompressionType.GZip ? new GZipStream(stream, System.IO.Compression.CompressionMode.Compress) : null;
 
-            Stream writerStream = _gzipStream ?? baseStream;
+            Stream writerStream = gzipStream ?? stream;
 
             writerStream.Write(content, 0, content.Length);
             writerStream.Flush();
 
             // Disposing the GZip stream writes the compressed trailer; without it the file would
             // not decompress.
-            if (_gzipStream != null)
-                _gzipStream.Dispose();
+            if (gzipStream != null)
+                gzipStream.Dispose();
         }
     }
 }

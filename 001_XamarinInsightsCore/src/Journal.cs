@@ -62,7 +62,7 @@ namespace Xamarin.InsightsCore
         {
             this.JournalName = journalName;
             this.Timestamp = timestamp;
-            this.lastJournalSaveTime = (int)Insights.Now;
+            this.lastJournalSaveTime = Insights.Now;
             SetJournalName(Timestamp, apikey, uniqueKey);
         }
         #endregion
@@ -155,9 +155,7 @@ namespace Xamarin.InsightsCore
                     // A write failure is contained here so that saving one journal cannot break
                     // the caller; SavedJournal is raised only after a successful write.
                     Contract.DoesNotThrow(() => {
-                        string sz = JsonRepresentation;
-
-                        IOWriter.WriteDiskImage(path, sz, CompressionMode.UntilFail);
+                        IOWriter.WriteDiskImage(path, JsonRepresentation, CompressionMode.UntilFail);
                         OnSavedJournal();
                     }, "flush journal '" + JournalName + "' to disk");
                 }
@@ -222,7 +220,7 @@ namespace Xamarin.InsightsCore
         /// <summary>
         /// Close only raises SavedJournal under the lock; it does not write the journal.
         /// </summary>
-        public new void Close()
+        public void Close()
         {
             lock (queueLock)
             {

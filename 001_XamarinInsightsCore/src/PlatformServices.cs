@@ -205,9 +205,7 @@ namespace Xamarin.InsightsCore
                 // Config lives in a folder named by AppStateFolder under the user's personal
                 // folder.
                 string libDir    = Environment.GetFolderPath (Environment.SpecialFolder.Personal);
-                string configDir = System.IO.Path.Combine (libDir, InternalInsights.AppStateFolder);
-
-                return configDir;
+                return System.IO.Path.Combine (libDir, InternalInsights.AppStateFolder);
             }
         }
 
