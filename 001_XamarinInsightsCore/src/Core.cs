@@ -47,7 +47,7 @@ namespace Xamarin.InsightsCore
 		/// </summary>
 		internal static int ConvertDateTimeIntoLogStamp(DateTime dateTime)
 		{
-			return (int)(dateTime.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
+			return (int)(dateTime.ToUniversalTime() - DateTime.UnixEpoch).TotalSeconds;
 		}
 
 		internal void EmitInternalException(Exception exception)

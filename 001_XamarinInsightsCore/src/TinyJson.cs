@@ -55,7 +55,7 @@ namespace Xamarin.InsightsCore
                 builder.AppendLine(postStyle);
         }
         #endregion
-        #region Serialture -----------------------------------------------------------------------------------------------------------
+        #region Serialization -------------------------------------------------------------------------------------------------------
         static void SerializeSomething(ref StringBuilder builder, object value, uint recursionLevel = uint.MaxValue, int indent = 0, JsonOptions options = JsonOptions.None)
         {
             // Types are checked in order: strings and chars first, then numeric types, bool and
@@ -195,7 +195,7 @@ namespace Xamarin.InsightsCore
             PreStylize(ref builder, indent, options, "}");
         }
 
-        #region ObjectType-Specific Serialtures --------------------------------------------------------------------------------------
+        #region ObjectType-Specific Serializers ------------------------------------------------------------------------------------
         /// <summary>
         /// Escape emits nothing for an empty key.
         /// </summary>
@@ -299,7 +299,7 @@ namespace Xamarin.InsightsCore
             builder.Append("\"" + value + "\"");
         }
 
-        #region Enumera(bles / tor(s)) ------------------------------------------------------------------------------------------
+        #region Enumerables and Enumerators ----------------------------------------------------------------------------------------
         static void SerializeEnumerable(ref StringBuilder builder, IEnumerable enumerator, uint recursionLevel = uint.MaxValue, int indent = 0, JsonOptions options = JsonOptions.None)
         {
             if (recursionLevel == uint.MaxValue)
