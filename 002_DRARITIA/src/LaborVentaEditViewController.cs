@@ -112,41 +112,41 @@ namespace DRARITIA
 			base.ViewDidAppear(animated);
 		}
 
-		private void rx(object sender, EventArgs e)
+		private void SincronizarTapped(object sender, EventArgs e)
 		{
 			// Connectivity is checked again here, not passed in, so the answer reflects the state
 			// at the moment of the tap.
 			var b = Reachability.InternetConnectionStatus() != NetworkStatus.NotReachable;
 			UIApplication.SharedApplication.NetworkActivityIndicatorVisible = false;
 			if (b) {
-				ry(sender, e);
+				Sincronizar(sender, e);
 			} else {
 				// When offline, only location updates start; no data is sent or fetched.
 				locMan.StartUpdatingLocation();
 			}
 		}
 
-		private void ry(object sender, EventArgs e)
+		private void Sincronizar(object sender, EventArgs e)
 		{
 			// The check is repeated because this method can also be called on its own, not only
-			// from rx.
+			// from SincronizarTapped.
 			var b = Reachability.InternetConnectionStatus() != NetworkStatus.NotReachable;
 			UIApplication.SharedApplication.NetworkActivityIndicatorVisible = false;
 			if (b) {
-				rz(null, null);
+				SincronizarEnSegundoPlano(null, null);
 			} else {
 				locMan.StartUpdatingLocation();
 			}
 		}
 
 		/// <summary>
-		/// sb runs as the first delegate and the photo sync as the second, both through
+		/// ObtenerNotificaciones runs as the first delegate and the photo sync as the second, both through
 		/// InvokeInBackgroundHelper.
 		/// </summary>
-		private void rz(object sender, EventArgs args)
+		private void SincronizarEnSegundoPlano(object sender, EventArgs args)
 		{
 			new InvokeInBackgroundHelper(this).Invoke((d1,d2) => {
-				sb(null, null);
+				ObtenerNotificaciones(null, null);
 			}, (d1,d2) => {
 				// Ids of the client's latest photos on the server.
 				var l = Util.P2A<LaborVentaFotoInfo>(WebClient.LaborVentaUltimaFoto(Util.A2P(data.ClienteSelvinixId))).Select(f => f.SelvinixId).ToList();
@@ -168,13 +168,13 @@ namespace DRARITIA
 			});
 		}
 
-		private void sb(object sender, EventArgs args)
+		private void ObtenerNotificaciones(object sender, EventArgs args)
 		{
 			// The notifications are converted, but the result is not kept.
 			Util.P2A<WSNotificacion>(WebServices.ObtenerNotificaciones());
 		}
 
-		private void sg(object sender, CLLocationsUpdatedEventArgs e)
+		private void LocationsUpdated(object sender, CLLocationsUpdatedEventArgs e)
 		{
 		}
 	}
