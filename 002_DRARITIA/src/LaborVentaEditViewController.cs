@@ -116,9 +116,9 @@ namespace DRARITIA
 		{
 			// Connectivity is checked again here, not passed in, so the answer reflects the state
 			// at the moment of the tap.
-			var b = Reachability.InternetConnectionStatus() != NetworkStatus.NotReachable;
+			var conectado = Reachability.InternetConnectionStatus() != NetworkStatus.NotReachable;
 			UIApplication.SharedApplication.NetworkActivityIndicatorVisible = false;
-			if (b) {
+			if (conectado) {
 				Sincronizar(sender, e);
 			} else {
 				// When offline, only location updates start; no data is sent or fetched.
@@ -130,9 +130,9 @@ namespace DRARITIA
 		{
 			// The check is repeated because this method can also be called on its own, not only
 			// from SincronizarTapped.
-			var b = Reachability.InternetConnectionStatus() != NetworkStatus.NotReachable;
+			var conectado = Reachability.InternetConnectionStatus() != NetworkStatus.NotReachable;
 			UIApplication.SharedApplication.NetworkActivityIndicatorVisible = false;
-			if (b) {
+			if (conectado) {
 				SincronizarEnSegundoPlano(null, null);
 			} else {
 				locMan.StartUpdatingLocation();
@@ -149,18 +149,18 @@ namespace DRARITIA
 				ObtenerNotificaciones(null, null);
 			}, (d1,d2) => {
 				// Ids of the client's latest photos on the server.
-				var l = Util.P2A<LaborVentaFotoInfo>(WebClient.LaborVentaUltimaFoto(Util.A2P(data.ClienteSelvinixId))).Select(f => f.SelvinixId).ToList();
+				var enServicio = Util.P2A<LaborVentaFotoInfo>(WebClient.LaborVentaUltimaFoto(Util.A2P(data.ClienteSelvinixId))).Select(f => f.SelvinixId).ToList();
 				// An empty server list skips the local comparison, so no local photos are removed
 				// in that case.
-				if (l.Count > 0) {
+				if (enServicio.Count > 0) {
 					// A null ClienteId is read as 0 both here and in IntentaEnviarFotos.
-					var ll = DBHelper.ListaFotos(data.ClienteId ?? 0).Select(k => k.SelvinixId).ToList();
-					// Server ids with no local copy go in a; ids present on both sides go in s.
+					var locales = DBHelper.ListaFotos(data.ClienteId ?? 0).Select(k => k.SelvinixId).ToList();
+					// Server ids with no local copy go in soloServicio; ids present on both sides go in enAmbos.
 					// Both lists go to EliminaFotos. For example, server {1,2,3} and local {2,4}
-					// give a = {1,3} and s = {2}.
-					var a = l.Except(ll).ToList();
-					var s = l.Intersect(ll).ToList();
-					DBHelper.EliminaFotos(a, s);
+					// give soloServicio = {1,3} and enAmbos = {2}.
+					var soloServicio = enServicio.Except(locales).ToList();
+					var enAmbos = enServicio.Intersect(locales).ToList();
+					DBHelper.EliminaFotos(soloServicio, enAmbos);
 				}
 
 				// no pasamos nuevo cliente aqui porque primero tiene que registarse el cliente antes de tomar foto (si no la foto no existiria)
