@@ -149,7 +149,7 @@ namespace DRARITIA
 				ObtenerNotificaciones(null, null);
 			}, (d1,d2) => {
 				// Ids of the client's latest photos on the server.
-				var enServicio = Util.P2A<LaborVentaFotoInfo>(WebClient.LaborVentaUltimaFoto(Util.A2P(data.ClienteSelvinixId))).Select(f => f.SelvinixId).ToList();
+				var enServicio = Util.ParseJsonArray<LaborVentaFotoInfo>(WebClient.LaborVentaUltimaFoto(Util.EscapeForPath(data.ClienteSelvinixId))).Select(f => f.SelvinixId).ToList();
 				// An empty server list skips the local comparison, so no local photos are removed
 				// in that case.
 				if (enServicio.Count > 0) {
@@ -171,7 +171,7 @@ namespace DRARITIA
 		private void ObtenerNotificaciones(object sender, EventArgs args)
 		{
 			// The notifications are converted, but the result is not kept.
-			Util.P2A<WSNotificacion>(WebServices.ObtenerNotificaciones());
+			Util.ParseJsonArray<WSNotificacion>(WebServices.ObtenerNotificaciones());
 		}
 
 		private void LocationsUpdated(object sender, CLLocationsUpdatedEventArgs e)

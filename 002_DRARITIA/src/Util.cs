@@ -11,18 +11,17 @@ namespace DRARITIA
 	public static class Util
 	{
 		/// <summary>
-		/// Payload to array: the items of a JSON array answered by the service; none when there
-		/// was no answer.
+		/// The items of a JSON array answered by the service; none when there was no answer.
 		/// </summary>
-		public static IEnumerable<T> P2A<T>(string payload)
+		public static IEnumerable<T> ParseJsonArray<T>(string payload)
 		{
 			return payload == null ? new List<T>() : JsonConvert.DeserializeObject<List<T>>(payload);
 		}
 
 		/// <summary>
-		/// Argument to path: a value made safe to put in a service address.
+		/// A value made safe to put in a service address.
 		/// </summary>
-		public static string A2P(string valor)
+		public static string EscapeForPath(string valor)
 		{
 			return Uri.EscapeDataString(valor ?? "");
 		}
