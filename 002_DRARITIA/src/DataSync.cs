@@ -123,7 +123,7 @@ public class DataSync {
 			WSApiCall wscall = new WSApiCall ();
 			List<WSCliente> cliente = await wscall.getAllClientes();
 
-			var resultClientes = ModelParser.SaveClientes (cliente);
+			ModelParser.SaveClientes (cliente);
 
 			return 1;
 		}
@@ -152,9 +152,7 @@ public class DataSync {
 		 async Task<List<LaborVentaUpdateResult>> updateLaborVentasCloudData (List<WSLaborVenta> lbs)
 		{
 			WSApiCall wscall = new WSApiCall ();
-			List<LaborVentaUpdateResult> labResult = await wscall.updateLaborVentasCloudData (lbs);
-
-			return labResult;
+			return await wscall.updateLaborVentasCloudData (lbs);
 		}
 
 		 async Task<int> syncWSMercado ()
@@ -162,7 +160,7 @@ public class DataSync {
 			WSApiCall wscall = new WSApiCall ();
 			List<WSMercado> mer = await wscall.getAllMercados();
 
-			var resultMer = ModelParser.SaveMercados (mer);
+			ModelParser.SaveMercados (mer);
 
 			return 1;
 		}
@@ -204,7 +202,7 @@ public class DataSync {
 			WSApiCall wscall = new WSApiCall ();
 			List<WSRegion> reg = await wscall.getAllRegions ();
 
-			var resultReg = ModelParser.SaveRegiones (reg);
+			ModelParser.SaveRegiones (reg);
 
 			return 1;
 		}
@@ -250,7 +248,7 @@ public class DataSync {
 			WSApiCall wscall = new WSApiCall ();
 			List<WSVentasAnualesMercado> vam = await wscall.getSumaPorMercadoPresupuesto(year,month);
 
-			var resultVAM = ModelParser.SaveVentasAnualesMercado (vam);
+			ModelParser.SaveVentasAnualesMercado (vam);
 
 			return 1;
 		}
@@ -262,7 +260,7 @@ public class DataSync {
 			WSApiCall wscall = new WSApiCall ();
 			List<WSVentasAnualesRegion> vav = await wscall.getSumaPorRegionPresupuesto(year,month,mercadoId);
 
-			var resultVAV = ModelParser.SaveVentasAnualesRegion (vav);
+			ModelParser.SaveVentasAnualesRegion (vav);
 
 			return 1;
 		}
@@ -275,7 +273,7 @@ public class DataSync {
 			WSApiCall wscall = new WSApiCall ();
 			List<WSVentasAnualesVendedor> var = await wscall.getSumaPorVendedorPorRegionPresupuesto(year,month,regionId);
 
-			var resultVAR = ModelParser.SaveVentasAnualesVendedor (var);
+			ModelParser.SaveVentasAnualesVendedor (var);
 
 			return 1;
 		}
