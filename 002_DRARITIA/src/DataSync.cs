@@ -258,9 +258,9 @@ public class DataSync {
 		 async Task<int> syncWSVentasAnualesRegion (int year, int month,string mercadoId)
 		{
 			WSApiCall wscall = new WSApiCall ();
-			List<WSVentasAnualesRegion> vav = await wscall.getSumaPorRegionPresupuesto(year,month,mercadoId);
+			List<WSVentasAnualesRegion> regiones = await wscall.getSumaPorRegionPresupuesto(year,month,mercadoId);
 
-			ModelParser.SaveVentasAnualesRegion (vav);
+			ModelParser.SaveVentasAnualesRegion (regiones);
 
 			return 1;
 		}
@@ -271,9 +271,9 @@ public class DataSync {
 		 async Task<int> syncWSVentasAnualesVendedor(int year, int month,string regionId)
 		{
 			WSApiCall wscall = new WSApiCall ();
-			List<WSVentasAnualesVendedor> var = await wscall.getSumaPorVendedorPorRegionPresupuesto(year,month,regionId);
+			List<WSVentasAnualesVendedor> vendedores = await wscall.getSumaPorVendedorPorRegionPresupuesto(year,month,regionId);
 
-			ModelParser.SaveVentasAnualesVendedor (var);
+			ModelParser.SaveVentasAnualesVendedor (vendedores);
 
 			return 1;
 		}
