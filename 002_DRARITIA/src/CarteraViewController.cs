@@ -67,7 +67,7 @@ namespace DRARITIA
 				}
 			}
 
-			CustomCoreGraphic.DrawCustomBorderForView(viewChart as UIView, UIColor.White, 0, UIRectCorner.TopLeft | UIRectCorner.TopRight);
+			CustomCoreGraphic.DrawCustomBorderForView(viewChart, UIColor.White, 0, UIRectCorner.TopLeft | UIRectCorner.TopRight);
 		}
 
 		public override void PrepareForSegue(UIStoryboardSegue segue, NSObject sender)
@@ -244,12 +244,12 @@ namespace DRARITIA
 				CarteraFilter cartera;
 				if (type == 0)
 				{
-					var menuButtons = ((CarteraViewController)parentController).viewMenu.Subviews;
+					var menuButtons = parentController.viewMenu.Subviews;
 					foreach (var item in menuButtons)
 					{
 						if (item is UIButton)
 						{
-							if (((CarteraViewController)parentController).regionIdFilter == 0)
+							if (parentController.regionIdFilter == 0)
 							{
 								cartera = CarteraFilter.Mercado;
 								GlobalSettings.Cartera = CarteraFilter.Region;
@@ -267,15 +267,15 @@ namespace DRARITIA
 
 							((UIButton)item).TouchUpInside += (sender, e) =>
 							{
-								((CarteraViewController)parentController).ClearCharts();
+								parentController.ClearCharts();
 								GlobalSettings.Cartera = DRARITIA.Entity.CarteraFilter.Mercado;
-								((CarteraViewController)parentController).LoadMercados();
+								parentController.LoadMercados();
 							};
 							break;
 						}
 					}
 					CurrentIndex = indexPath.Row;
-					((CarteraViewController)parentController).LoadRegiones();
+					parentController.LoadRegiones();
 				}
 				else
 				{

@@ -55,7 +55,7 @@ namespace DRARITIA
 
             // Matches the row's text exactly, so renaming a menu entry silently sends it to
             // default. The last three have no screen yet.
-            switch ((string)tableItems [indexPath.Row])
+            switch (tableItems [indexPath.Row])
             {
                 case "Ventas por Region":
                     ShowVentas (1);
