@@ -47,8 +47,7 @@ namespace DRARITIA
                 var content = await client.GetStringAsync(uri);
                 if (content == null)
                     return null;
-                var items = JsonConvert.DeserializeObject<List<WSCarteraSnapshot>>(content);
-                return items;
+                return JsonConvert.DeserializeObject<List<WSCarteraSnapshot>>(content);
             }
             catch (Exception ex)
             {
@@ -74,8 +73,7 @@ namespace DRARITIA
                 var content = await client.GetStringAsync(uri);
                 if (content == null)
                     return null;
-                var items = JsonConvert.DeserializeObject<List<DBCaso>>(content);
-                return items;
+                return JsonConvert.DeserializeObject<List<DBCaso>>(content);
             }
             catch (Exception ex)
             {
@@ -96,8 +94,7 @@ namespace DRARITIA
                 var content = await client.GetStringAsync(uri);
                 if (content == null)
                     return null;
-                var items = JsonConvert.DeserializeObject<List<WSCliente>>(content);
-                return items;
+                return JsonConvert.DeserializeObject<List<WSCliente>>(content);
             }
             catch (Exception ex)
             {
@@ -117,8 +114,7 @@ namespace DRARITIA
                 var content = await client.GetStringAsync(uri);
                 if (content == null)
                     return null;
-                var items = JsonConvert.DeserializeObject<List<DBFormaContacto>>(content);
-                return items;
+                return JsonConvert.DeserializeObject<List<DBFormaContacto>>(content);
             }
             catch (Exception ex)
             {
@@ -140,8 +136,7 @@ namespace DRARITIA
                 var content = await client.GetStringAsync(uri);
                 if (content == null)
                     return null;
-                var items = JsonConvert.DeserializeObject<List<DBLaborVenta>>(content);
-                return items;
+                return JsonConvert.DeserializeObject<List<DBLaborVenta>>(content);
             }
             catch (Exception ex)
             {
@@ -161,8 +156,7 @@ namespace DRARITIA
                 var content = await client.GetStringAsync(uri);
                 if (content == null)
                     return null;
-                var items = JsonConvert.DeserializeObject<List<WSMercado>>(content);
-                return items;
+                return JsonConvert.DeserializeObject<List<WSMercado>>(content);
             }
             catch (Exception ex)
             {
@@ -182,8 +176,7 @@ namespace DRARITIA
                 var content = await client.GetStringAsync(uri);
                 if (content == null)
                     return null;
-                var items = JsonConvert.DeserializeObject<List<WSPromocion>>(content);
-                return items;
+                return JsonConvert.DeserializeObject<List<WSPromocion>>(content);
             }
             catch (Exception ex)
             {
@@ -203,8 +196,7 @@ namespace DRARITIA
                 var content = await client.GetStringAsync(uri);
                 if (content == null)
                     return null;
-                var items = JsonConvert.DeserializeObject<List<DBProyecto>>(content);
-                return items;
+                return JsonConvert.DeserializeObject<List<DBProyecto>>(content);
             }
             catch (Exception ex)
             {
@@ -224,8 +216,7 @@ namespace DRARITIA
                 var content = await client.GetStringAsync(uri);
                 if (content == null)
                     return null;
-                var items = JsonConvert.DeserializeObject<List<DBProyectoTipo>>(content);
-                return items;
+                return JsonConvert.DeserializeObject<List<DBProyectoTipo>>(content);
             }
             catch (Exception ex)
             {
@@ -245,8 +236,7 @@ namespace DRARITIA
                 var content = await client.GetStringAsync(uri);
                 if (content == null)
                     return null;
-                var items = JsonConvert.DeserializeObject<List<DBRangoInventario>>(content);
-                return items;
+                return JsonConvert.DeserializeObject<List<DBRangoInventario>>(content);
             }
             catch (Exception ex)
             {
@@ -266,8 +256,7 @@ namespace DRARITIA
                 var content = await client.GetStringAsync(uri);
                 if (content == null)
                     return null;
-                var items = JsonConvert.DeserializeObject<List<WSRegion>>(content);
-                return items;
+                return JsonConvert.DeserializeObject<List<WSRegion>>(content);
             }
             catch (Exception ex)
             {
@@ -290,8 +279,7 @@ namespace DRARITIA
                 var content = await client.GetStringAsync(uri);
                 if (content == null)
                     return null;
-                var items = JsonConvert.DeserializeObject<List<DBStatusAtencion>>(content);
-                return items;
+                return JsonConvert.DeserializeObject<List<DBStatusAtencion>>(content);
             }
             catch (Exception ex)
             {
@@ -311,8 +299,7 @@ namespace DRARITIA
                 var content = await client.GetStringAsync(uri);
                 if (content == null)
                     return null;
-                var items = JsonConvert.DeserializeObject<List<DBTipoProspecto>>(content);
-                return items;
+                return JsonConvert.DeserializeObject<List<DBTipoProspecto>>(content);
             }
             catch (Exception ex)
             {
@@ -369,8 +356,7 @@ namespace DRARITIA
                 var content = await client.GetStringAsync(uri);
                 if (content == null)
                     return null;
-                var items = JsonConvert.DeserializeObject<List<WSVentasAnualesCliente>>(content);
-                return items;
+                return JsonConvert.DeserializeObject<List<WSVentasAnualesCliente>>(content);
             }
             catch (Exception ex)
             {
@@ -393,8 +379,7 @@ namespace DRARITIA
                 var content = await client.GetStringAsync(uri);
                 if (content == null)
                     return null;
-                var items = JsonConvert.DeserializeObject<List<WSVentasAnualesMercado>>(content);
-                return items;
+                return JsonConvert.DeserializeObject<List<WSVentasAnualesMercado>>(content);
             }
             catch (Exception ex)
             {
@@ -413,8 +398,7 @@ namespace DRARITIA
                 var content = await client.GetStringAsync(uri);
                 if (content == null)
                     return null;
-                var items = JsonConvert.DeserializeObject<List<WSVentasAnualesRegion>>(content);
-                return items;
+                return JsonConvert.DeserializeObject<List<WSVentasAnualesRegion>>(content);
             }
             catch (Exception ex)
             {
@@ -433,8 +417,7 @@ namespace DRARITIA
                 var content = await client.GetStringAsync(uri);
                 if (content == null)
                     return null;
-                var items = JsonConvert.DeserializeObject<List<WSVentasAnualesVendedor>>(content);
-                return items;
+                return JsonConvert.DeserializeObject<List<WSVentasAnualesVendedor>>(content);
             }
             catch (Exception ex)
             {
@@ -480,8 +463,7 @@ namespace DRARITIA
                 string responseContent = await response.Content.ReadAsStringAsync();
                 // One result per uploaded case; CaseLocalId maps the result back to the local
                 // record and CaseNum carries the server number.
-                var items = JsonConvert.DeserializeObject<List<CasoUpdateResult>>(responseContent);
-                return items;
+                return JsonConvert.DeserializeObject<List<CasoUpdateResult>>(responseContent);
             }
             catch (Exception ex)
             {
@@ -503,8 +485,7 @@ namespace DRARITIA
                 var response = await client.PostAsync(uri, new StringContent(json, Encoding.UTF8, "application/json"));
                 response.EnsureSuccessStatusCode();
                 string responseContent = await response.Content.ReadAsStringAsync();
-                var items = JsonConvert.DeserializeObject<List<LaborVentaUpdateResult>>(responseContent);
-                return items;
+                return JsonConvert.DeserializeObject<List<LaborVentaUpdateResult>>(responseContent);
             }
             catch (Exception ex)
             {
