@@ -548,12 +548,12 @@ namespace DRARITIA
             });
         }
 
-        public void AddProycto(List<DBProyecto> data)
+        public void AddProyecto(List<DBProyecto> data)
         {
             database.RunInTransaction(() => {
             foreach (var item in data)
             {
-                System.Diagnostics.Debug.WriteLine("AddProycto Adding DB: {0}", item.Id);
+                System.Diagnostics.Debug.WriteLine("AddProyecto Adding DB: {0}", item.Id);
 
                 database.Insert(item);
             }

@@ -176,7 +176,7 @@ public class DataSync {
 		{
 			WSApiCall wscall = new WSApiCall ();
 			List<DBProyecto> proy = await wscall.getAllProyectos ();
-			dbhelper.AddProycto(proy);
+			dbhelper.AddProyecto(proy);
 
 			return 1;
 		}
