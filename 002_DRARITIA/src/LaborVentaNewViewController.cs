@@ -228,7 +228,7 @@ namespace DRARITIA
 
 							// Counts only synced, not deleted projects of type 1; any that are
 							// created offline are left out of the count.
-							int proyecto = proys.
+							int proyectos = proys.
 								getAllProyecto().
 								Where(y => 
 								(
@@ -244,7 +244,7 @@ namespace DRARITIA
 							// With no such project on record, the form asks for new project data
 							// and turns validation on; otherwise it offers the pedido variant and
 							// leaves ShouldValidate as it was.
-							if(proyecto == 0) {
+							if(proyectos == 0) {
 								owner.EntityForm.InsertGroup(proyectoIndex, GetProyectoInfo(owner));
 								owner.EntityForm.ShouldValidate = true;
 							} else {
@@ -255,7 +255,7 @@ namespace DRARITIA
 							ProyectoType proys = new ProyectoType();
 
 							// Same count as the "Proyecto" branch but for ProyectoTipoId 2.
-							int proyecto = proys.
+							int proyectos = proys.
 								getAllProyecto().
 								Where(y => 
 								(
@@ -266,7 +266,7 @@ namespace DRARITIA
 								ToList().Count;
 							
 							owner.EntityForm.RemoveGroupAtIndex(proyectoIndex);
-							if(proyecto == 0) {
+							if(proyectos == 0) {
 								owner.EntityForm.InsertGroup(proyectoIndex, GetProyectoInfoCotizado(owner));
 								owner.EntityForm.ShouldValidate = true;
 							} else {
