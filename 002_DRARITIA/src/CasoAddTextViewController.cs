@@ -99,15 +99,15 @@ namespace DRARITIA
             // Counts committed properties whose FormattedValue is not null. For example, one
             // filled field gives 1, which takes the branch below and pops the screen with no
             // message, while two filled fields give 2 and reach the success alert.
-            int validatedCometnsCount = 0;
+            int validatedCommentsCount = 0;
             foreach (TKEntityProperty item in dataSource.CommitProperties())
             {
                 if (item.FormattedValue != null)
                 {
-                    validatedCometnsCount++;
+                    validatedCommentsCount++;
                 }
             }
-            if (validatedCometnsCount == 0 || validatedCometnsCount == 1)
+            if (validatedCommentsCount == 0 || validatedCommentsCount == 1)
             {
                 AppDelegate.mainNavigationController.PopViewController(true);
                 return;
