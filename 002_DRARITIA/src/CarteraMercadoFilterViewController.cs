@@ -39,7 +39,7 @@ namespace DRARITIA
 			popup.SelectedIndexChanged += MercadoSelected;
 		}
 
-		void DissmissPopup()
+		void DismissPopup()
 		{
 			popup.Hide();
 		}
@@ -59,7 +59,7 @@ namespace DRARITIA
 			{
 				btnSelectMercado.SetTitle(e, UIControlState.Normal);
 			}
-			DissmissPopup();
+			DismissPopup();
 		}
 
 		public override void TouchesBegan(NSSet touches, UIEvent evt)
@@ -71,7 +71,7 @@ namespace DRARITIA
 
 			if (touch != null && touch.View != viewFilters)
 			{
-				DissmissPopup();
+				DismissPopup();
 			}
 		}
 

@@ -48,7 +48,7 @@ namespace DRARITIA
 			popups[2].SelectedIndexChanged += VendedorSelected;
 		}
 
-		void DissmissPopup()
+		void DismissPopup()
 		{
 			foreach (var popup in popups)
 			{
@@ -72,7 +72,7 @@ namespace DRARITIA
 			{
 				btnSelectYear.SetTitle(e, UIControlState.Normal);
 			}
-			DissmissPopup();
+			DismissPopup();
 		}
 
 		void MonthSelected(object s, string e)
@@ -81,7 +81,7 @@ namespace DRARITIA
 			{
 				btnSelectMonth.SetTitle(e, UIControlState.Normal);
 			}
-			DissmissPopup();
+			DismissPopup();
 		}
 
 		void VendedorSelected(object s, string e)
@@ -90,7 +90,7 @@ namespace DRARITIA
 			{
 				btnSelectVendedor.SetTitle(e, UIControlState.Normal);
 			}
-			DissmissPopup();
+			DismissPopup();
 		}
 
 		public override void TouchesBegan(NSSet touches, UIEvent evt)
@@ -102,7 +102,7 @@ namespace DRARITIA
 
 			if (touch != null && touch.View != viewFilters)
 			{
-				DissmissPopup();
+				DismissPopup();
 			}
 		}
 
