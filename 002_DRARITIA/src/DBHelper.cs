@@ -179,14 +179,12 @@ namespace DRARITIA
             // The query is enumerated while rows are deleted from the same table, unlike
             // ClearCarteraSnapshot, which copies to a list first.
             foreach (var d in toDelete) {
-                // Both attached files are removed: the response file, and the Telerik6ClientName
-                // file when set.
-                if (d.Telerik6ClientName == null) {
-                    DBFileHelper.DeleteFile (d.ResponseFileName);
-                } else {
+                // Both attached files are removed: the Telerik6ClientName file when set, and the
+                // response file.
+                if (d.Telerik6ClientName != null) {
                     DBFileHelper.DeleteFile (d.Telerik6ClientName);
-                    DBFileHelper.DeleteFile (d.ResponseFileName);
                 }
+                DBFileHelper.DeleteFile (d.ResponseFileName);
                 // The row goes only after its files are removed, so a throwing DeleteFile leaves the
                 // row in place for the next cleanup.
                 database.Delete<DBLaborVenta> (d.Id);
